@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CardRFMessageParameters
+{
+	public CardRFRow cardRF;
+	public GameObject cardRFGameObject;
+}

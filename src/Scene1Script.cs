@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class Scene1Script : MonoBehaviour {
+	private SceneManager sharedSceneManager;
+
+	// Use this for initialization
+	void Start () {
+		if(GameObject.Find("SceneManager") != null)
+		{
+			sharedSceneManager = GameObject.Find("SceneManager").GetComponent<SceneManager>();
+			
+			SceneParam sp = sharedSceneManager.getCurrentSceneParam();
+			var t = sp.ParamDictionary["param1"] as string;
+			
+			Debug.Log("--->"+t);
+		}
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
