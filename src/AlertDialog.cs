@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
+public interface AlertDialogCallback {
+	void AlertDialogPress();
+}
+
 public class AlertDialog : MonoBehaviour {
 
 	public CanvasGroup canvasGroup;

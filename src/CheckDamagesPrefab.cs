@@ -1,6 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+public interface ICheckDamagesCallback {
+	void PointCallback(CheckDamagesPrefab damagesPrefab);
+	void PointCallbackEdited(CheckDamagesPrefab damagesPrefab);
+	void PointCallbackRemoved(CheckDamagesPrefab damagesPrefab);
+}
+
 /// <summary>
 /// Damage marker on the car diagram. It converts its position to image coordinates and flips its
 /// popup so it stays on the diagram.

@@ -189,7 +189,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 		}
 		
 		//navigator offline
-		if (serviceEventType == ServicesManager.ServiceEventType.NO_INTERNET) {
+		if (serviceEventType == ServicesManager.ServiceEventType.WWWError) {
 			yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");	
 
 			//register yesNoDialog

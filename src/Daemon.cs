@@ -237,7 +237,7 @@ public class Daemon : MonoBehaviour, IEventListener
 	{
 		// Only the step in flight (Started login or Process document) is marked Failed. Backoff
 		// doubles up to MAX_TIMEOUT_SEC, e.g. 2, 4, 8, 16, 32, then 60.
-		if (serviceEventType == ServicesManager.ServiceEventType.WWWError_Check) 
+		if (serviceEventType == ServicesManager.ServiceEventType.WWWError) 
 		{
 
             if (loginDaemonState == DaemonState.Started) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Services;
 
 /// <summary>
 /// Builds one row per required document each time its panel becomes active; bold rows are

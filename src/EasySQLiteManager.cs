@@ -140,6 +140,12 @@ public class EasySQLiteManager : MonoBehaviour
 	[DllImport("sqlite3", EntryPoint = "sqlite3_column_bytes")]
 	private static extern int sqlite3_column_bytes(IntPtr stmHandle, int iCol);
 
+	[DllImport("sqlite3", EntryPoint = "sqlite3_bind_text")]
+	private static extern int sqlite3_bind_text(IntPtr stmHandle, int iParam, [MarshalAs(UnmanagedType.LPStr)] string value, int nByte, IntPtr destructor);
+
+	[DllImport("sqlite3", EntryPoint = "sqlite3_bind_int64")]
+	private static extern int sqlite3_bind_int64(IntPtr stmHandle, int iParam, long value);
+
 	public bool isDebug;
 
 	public EasySQLiteManager.EnumAndroidPathSetting androidPathSetting;
@@ -203,9 +209,9 @@ public class EasySQLiteManager : MonoBehaviour
 		return result;
 	}
 
-	public List<T> Select<T>(string sql) where T : new()
+	public List<T> Select<T>(string sql, params object[] args) where T : new()
 	{
-		return this.ExecuteQuery<T>(sql);
+		return this.ExecuteQuery<T>(sql, args);
 	}
 
 	/// <summary>
@@ -749,7 +755,7 @@ public class EasySQLiteManager : MonoBehaviour
 	/// Binds result columns to backing fields by name, ignoring case. Columns with no matching
 	/// field are skipped, and properties with no matching column keep their default value.
 	/// </summary>
-	private List<T> ExecuteQuery<T>(string query) where T : new()
+	private List<T> ExecuteQuery<T>(string query, object[] args) where T : new()
 	{
 		if (this.isDebug)
 		{
@@ -764,6 +770,12 @@ public class EasySQLiteManager : MonoBehaviour
 		else
 		{
 			IntPtr stmHandle = this.Prepare(query);
+			// Binds args to the ? placeholders in order: strings as text (copied, -1 = SQLITE_TRANSIENT), other values as integers.
+			for (int a = 0; a < args.Length; a++)
+			{
+				if (args[a] is string) EasySQLiteManager.sqlite3_bind_text(stmHandle, a + 1, (string)args[a], -1, new IntPtr(-1));
+				else EasySQLiteManager.sqlite3_bind_int64(stmHandle, a + 1, Convert.ToInt64(args[a]));
+			}
 			int num = EasySQLiteManager.sqlite3_column_count(stmHandle);
 			List<T> list = new List<T>();
 			FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

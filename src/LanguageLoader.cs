@@ -2,6 +2,11 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 
+public interface ILanguageEventListener
+{
+    void DoEvent();
+}
+
 public class LanguageLoader : MonoBehaviour 
 {
     public const string LANGUAGE_KEY = "playerpref.language";

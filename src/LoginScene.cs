@@ -148,7 +148,7 @@ public class LoginScene : MonoBehaviour, IEventListener
     {
         SceneParam helpScene = new SceneParam("HelpScene");
 
-        string language = PlayerPrefs.GetString("language", "EN").ToLower();
+        string language = LanguageLoader.instance.GetPrefLanguage().ToLower();
         string helpURL = string.Format("http://faq.example/faq/{0}/faq_vehicle_check.html", language);
         helpScene.ParamDictionary.Add("url", helpURL);
 
@@ -182,7 +182,7 @@ public class LoginScene : MonoBehaviour, IEventListener
                     alertDialog.ShowAlert();
                 }
                 break;
-            case ServicesManager.ServiceEventType.Failed:
+            case ServicesManager.ServiceEventType.WWWError:
                 loading.ShowIndicator(false);
                 canvasGroup.interactable = true;
                 alertDialog.message.text = obj.ToString();

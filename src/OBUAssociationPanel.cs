@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Services;
 
 /// <summary>
 /// Box association panel; shows either the online or the offline layout depending on the voucher.

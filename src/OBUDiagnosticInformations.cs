@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Services;
 
 /// <summary>
 /// Fills the diagnostic labels from the voucher and the latest poll result.

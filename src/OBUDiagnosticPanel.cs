@@ -1,5 +1,4 @@
 using UnityEngine;
-using Services;
 using UnityEngine.UI;
 
 /// <summary>
@@ -149,7 +148,7 @@ public class OBUDiagnosticPanel : MonoBehaviour, IAnimatorEventListener, IEventL
 				alertDialog.ShowAlert();
 			}
 		}
-		else if (serviceEventType == ServicesManager.ServiceEventType.Offline)
+		else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
 		{
 			yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField(
 				"common", 

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+public interface IAnimatorEventListener {
+	void AnimatorChangeCallback(int index);
+}
+
 /// <summary>
 /// Drives the job flow: each entry of the voucher's bitmask list maps to one panel, and
 /// BitmaskIndex is the current step.
@@ -138,7 +142,7 @@ public class PanelSwitch : MonoBehaviour, AlertDialogCallback, IEventListener, I
 
 		}
 		// This event type prompts the user to switch the voucher to offline work.
-		if (serviceEventType == ServicesManager.ServiceEventType.None) {
+		if (serviceEventType == ServicesManager.ServiceEventType.WWWError) {
 			this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField ("common", "goto_offline");
 			this.yesNoDialog.AddListener(this.gameObject);
 			this.yesNoDialog.ShowAlert(gameObject);

@@ -1,6 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+public interface IServiceSend {
+	void DoSend();
+}
+
 /// <summary>
 /// Proceed button: validates the current step, asks for confirmation, then hands off to that step's
 /// sender.

@@ -15,8 +15,8 @@ public class SceneHelp : MonoBehaviour
 		
 		SceneParam sceneParam = new SceneParam("HelpScene");
 
-		// Lower-cased language code, "en" if none is stored.
-		string language = PlayerPrefs.GetString("language", "EN").ToLower();
+		// Lower-cased code of the current language.
+		string language = LanguageLoader.instance.GetPrefLanguage().ToLower();
 
 		string bundleURL = string.Format("http://pre.vehicle-portal.example/faq/{0}/faq_vehicle_check.html", language);
 		sceneParam.ParamDictionary.Add("url", bundleURL);

@@ -48,7 +48,7 @@ public class SceneVDS : MonoBehaviour, IAnimatorEventListener, IEventListener {
 				alertDialog.ShowAlert();
 			}
 			
-		} else if(serviceEventType == ServicesManager.ServiceEventType.WWWError_Check) 
+		} else if(serviceEventType == ServicesManager.ServiceEventType.WWWError) 
         {
 			alertDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "no_network_connection");
 			alertDialog.ShowAlert();

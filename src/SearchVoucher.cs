@@ -117,7 +117,7 @@ public class SearchVoucher : MonoBehaviour, IAnimatorEventListener, IEventListen
                 }
             }
         }
-        else if (serviceEventType == ServicesManager.ServiceEventType.ERROR)
+        else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
         {
             alertDialog.message.text = obj.ToString();
             alertDialog.ShowAlert();

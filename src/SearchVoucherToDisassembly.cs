@@ -37,7 +37,7 @@ public class SearchVoucherToDisassembly : MonoBehaviour, IEventListener {
 				alertDialog.message.text = data.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if (serviceEventType == ServicesManager.ServiceEventType.Error) {
+		} else if (serviceEventType == ServicesManager.ServiceEventType.WWWError) {
 			alertDialog.message.text = obj.ToString ();
 			alertDialog.ShowAlert ();
 		}

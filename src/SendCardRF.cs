@@ -87,7 +87,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 				cardRFPanel.alertDialog.message.text = data.StatusDescription;
 				cardRFPanel.alertDialog.ShowAlert ();
 			}
-		} else if (serviceEventType == ServicesManager.ServiceEventType.Error) {
+		} else if (serviceEventType == ServicesManager.ServiceEventType.WWWError) {
 			// On a service error the row may be null when no single-card removal was made, so it
 			// is guarded here.
 			if (cardRFPanel.cardRFRowToRemove != null) {

@@ -42,7 +42,7 @@ public class SendChangeVehicle : MonoBehaviour, IServiceSend, IEventListener, IY
                 alertDialog.ShowAlert();
             }
         }
-        else if (serviceEventType == ServicesManager.ServiceEventType.ERROR)
+        else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
         {
             // A transport error only offers offline mode. The panel does not move on until Proceed
             // is pressed again.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Services;
-using Services.Net.Base;
 
 /// <summary>
 /// Drives the removal-maintenance step: sends the request, enables Proceed only after an OK reply
@@ -61,7 +59,7 @@ public class SendDisassembly : MonoBehaviour, IServiceSend, IEventListener, IYes
 				isValid = false;
 			}
 		}
-		else if (serviceEventType == ServicesManager.ServiceEventType.Offline)
+		else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
 		{
 			disassemblyPanel.topBar.LoadingScript.ShowIndicator(false);
 			

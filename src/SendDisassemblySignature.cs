@@ -1,6 +1,4 @@
 using UnityEngine;
-using Services;
-using Services.Net.Base;
 using System;
 
 /// <summary>
@@ -49,7 +47,7 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 				disassemblySignaturePanel.alertDialog.ShowAlert();
 			}
 		}
-		else if (serviceEventType == ServicesManager.ServiceEventType.Offline)
+		else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
 		{
 			disassemblySignaturePanel.topBar.LoadingScript.ShowIndicator(false);
 			
@@ -150,6 +148,8 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 		ServicesManager.instance.RemoveEventListener(this);
 		ServicesManager.instance.AddEventListener(ServicesManager.ServiceEventType.DisassemblyReport, this);
 		ServicesManager.instance.SendDisassemblySignature(voucherId, dealerSignBASE64, clientSignBASE64, whyMissed, this);
+		dealerSignBASE64 = string.Empty;
+		clientSignBASE64 = string.Empty;
 		
 		disassemblySignaturePanel.topBar.LoadingScript.ShowIndicator(true);
 	}

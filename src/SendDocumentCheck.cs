@@ -61,7 +61,7 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
                 alertDialog.ShowAlert();
             }
         }
-        else if (serviceEventType == ServicesManager.ServiceEventType.ERROR)
+        else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
         {
             yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             yesNoDialog.AddListener(this.gameObject);

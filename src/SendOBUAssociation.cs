@@ -55,7 +55,7 @@ public class SendOBUAssociation : MonoBehaviour, AlertDialogCallback, IServiceSe
                 alertDialog.ShowAlert();
             }
         }
-        else if (serviceEventType == ServicesManager.ServiceEventType.ERROR)
+        else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
         {
             offlineQuestion = true;
             yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using EVVIVIA4B;
 
 /// <summary>
 /// Sends the positions of the terminal, accelerometer, GSM and GPS parts that the technician placed
@@ -79,7 +78,7 @@ public class SendOBUPosition : MonoBehaviour, IAnimatorEventListener, IServiceSe
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if(ServicesManager.ServiceEventType.ServiceUnavailable ==  serviceEventType) {
+		} else if(ServicesManager.ServiceEventType.WWWError ==  serviceEventType) {
             this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             this.yesNoDialog.AddListener(this.gameObject);
             this.yesNoDialog.ShowAlert(this.gameObject);

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using EVVIVIA4B;
 
 /// <summary>
 /// Captures the dealer and, when needed, client signatures as images, then sends or stores them and
@@ -63,7 +62,7 @@ public class SendSignature : MonoBehaviour, IServiceSend, IEventListener, IUILin
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if (ServicesManager.ServiceEventType.ServiceUnavailable ==  serviceEventType) {
+		} else if (ServicesManager.ServiceEventType.WWWError ==  serviceEventType) {
             this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             this.yesNoDialog.AddListener(this.gameObject);
             this.yesNoDialog.ShowAlert(this.gameObject);
@@ -147,6 +146,8 @@ public class SendSignature : MonoBehaviour, IServiceSend, IEventListener, IUILin
             this.topBar.LoadingScript.ShowIndicator(true);
             ServicesManager.instance.SendSignatures(idVoucher, dealerSign, clientSign, bitmaskOperation, unaviability, this);
         }
+        dealerSign = string.Empty;
+        clientSign = string.Empty;
 	}
 
     public void YesNoDialogPress(YesNoDialog.YesNoDialogButtonEnum yesNoButton)

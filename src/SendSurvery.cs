@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using EVVIVIA4B;
 
 /// <summary>
 /// Sends the yes or no answers of the customer survey, or stores them when the voucher is offline.
@@ -39,7 +38,7 @@ public class SendSurvery : MonoBehaviour, IServiceSend,IEventListener , IYesNoDi
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if (ServicesManager.ServiceEventType.ServiceUnavailable ==  serviceEventType) {
+		} else if (ServicesManager.ServiceEventType.WWWError ==  serviceEventType) {
             this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             this.yesNoDialog.AddListener(this.gameObject);
             this.yesNoDialog.ShowAlert(this.gameObject);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using EVVIVIA4B;
 
 /// <summary>
 /// Collects the damage markers placed on the vehicle and sends them, or stores them offline, and
@@ -67,7 +66,7 @@ public class SendVehicleCheckDamages: MonoBehaviour, IServiceSend, IEventListene
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if (ServicesManager.ServiceEventType.ServiceUnavailable ==  serviceEventType) {
+		} else if (ServicesManager.ServiceEventType.WWWError ==  serviceEventType) {
             this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             this.yesNoDialog.AddListener(this.gameObject);
             this.yesNoDialog.ShowAlert(this.gameObject);

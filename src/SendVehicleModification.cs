@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using EVVIVIA4B;
 
 /// <summary>
 /// Sends the photos and notes that document vehicle modifications, or stores them when the voucher
@@ -54,7 +53,7 @@ public class SendVehicleModification : MonoBehaviour, IServiceSend, IEventListen
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
 				alertDialog.ShowAlert ();
 			}
-		} else if (ServicesManager.ServiceEventType.ServiceUnavailable ==  serviceEventType) {
+		} else if (ServicesManager.ServiceEventType.WWWError ==  serviceEventType) {
             this.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField("common", "goto_offline");
             this.yesNoDialog.AddListener(this.gameObject);
             this.yesNoDialog.ShowAlert(this.gameObject);

@@ -8,6 +8,15 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
+public interface IEventListener {
+	void DoEvent(ServicesManager.ServiceEventType serviceEventType, object obj);
+}
+
+public enum TransactionStatusEnum {
+	SUCCESS = 0,
+	TECHNICAL_SUCCESS = 7
+}
+
 public class ServicesManager : MonoBehaviour {
 	#region Singleton:
 
@@ -106,6 +115,11 @@ public class ServicesManager : MonoBehaviour {
 		INSERT,
 		UPDATE
 	};
+
+	public static class TransactionStatusTypes {
+		public const int RESULT_OK = (int) TransactionStatusEnum.SUCCESS;
+		public const int RESULT_OK_WITH_WARNING = (int) TransactionStatusEnum.TECHNICAL_SUCCESS;
+	}
 	#endregion
 
 	private ServicesManager() {
@@ -482,7 +496,7 @@ public class ServicesManager : MonoBehaviour {
 			EVVIVIADocument[] evviviaDocumentsCollections;
 			ServicesUtils.GetEVVIVIADocuments(out evviviaDocumentsCollections);
 
-			if (_servicesUtils.HasCounterpart (evviviaDocumentsCollections [i].Value)) {
+			if (_servicesUtils.HasCounterpart (evviviaDocumentsCollections [offlineElem].Value)) {
 				info = string.Format ("{0}@!@{1}", info, hasCouterpart.ToString ().ToUpper ());
 			}
 

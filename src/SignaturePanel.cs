@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EVVIVIA4B;
 
 /// <summary>
 /// Clears the signatures and toggles whenever the signature panel is shown, and changes the labels

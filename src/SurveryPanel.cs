@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using X31.DB;
-using EVVIVIA4B;
 /// <summary>
 /// Rebuilds the survey rows each time the panel is shown, with every answer preset to yes.
 /// </summary>

@@ -66,7 +66,7 @@ public class VehicleDamages : MonoBehaviour, IEventListener
                 alertDialog.message.text = evviviaMobile.StatusDescription;
                 alertDialog.ShowAlert();
 			}
-        }else if (serviceEventType == ServicesManager.ServiceEventType.ERROR_ON_SERVICE)
+        }else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
         {
             // For service errors, obj's string form is shown as the message.
             alertDialog.message.text = obj.ToString();

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets._Scripts.Manager;
-using JsonFx.Json;
-using Assets._Scripts.WebServices;
 
 public class VoucherInformation : MonoBehaviour,IAnimatorEventListener  {
 

@@ -2,6 +2,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+public interface IYesNoDialogCallback
+{
+    void YesNoDialogPress(YesNoDialog.YesNoDialogButtonEnum yesNoButton);
+}
+
 public class YesNoDialog : MonoBehaviour
 {
     public enum YesNoDialogButtonEnum

@@ -1,0 +1,4 @@
+public class EVVIVIACifDAO : EVVIVIAVoucherItemDAO<EVVIVIACifDTO> {
+	public EVVIVIACifDAO() : base("IdCif") {
+	}
+}

@@ -1,0 +1,4 @@
+public class EVVIVIADamageDAO : EVVIVIAVoucherItemDAO<EVVIVIADamageDTO> {
+	public EVVIVIADamageDAO() : base("IdDamage") {
+	}
+}

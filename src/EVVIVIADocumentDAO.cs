@@ -1,0 +1,4 @@
+public class EVVIVIADocumentDAO : EVVIVIAVoucherItemDAO<EVVIVIADocumentDTO> {
+	public EVVIVIADocumentDAO() : base("IdDocument") {
+	}
+}

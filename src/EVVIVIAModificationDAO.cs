@@ -1,0 +1,4 @@
+public class EVVIVIAModificationDAO : EVVIVIAVoucherItemDAO<EVVIVIAModificationDTO> {
+	public EVVIVIAModificationDAO() : base("IdModification") {
+	}
+}

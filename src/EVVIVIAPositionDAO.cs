@@ -1,0 +1,4 @@
+public class EVVIVIAPositionDAO : EVVIVIAVoucherItemDAO<EVVIVIAPositionDTO> {
+	public EVVIVIAPositionDAO() : base("IdPosition") {
+	}
+}

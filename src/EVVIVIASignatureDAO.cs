@@ -1,0 +1,4 @@
+public class EVVIVIASignatureDAO : EVVIVIAVoucherItemDAO<EVVIVIASignatureDTO> {
+	public EVVIVIASignatureDAO() : base("IdSignature") {
+	}
+}

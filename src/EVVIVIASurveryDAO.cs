@@ -1,0 +1,4 @@
+public class EVVIVIASurveryDAO : EVVIVIAVoucherItemDAO<EVVIVIASurveryDTO> {
+	public EVVIVIASurveryDAO() : base("IdSurvery") {
+	}
+}

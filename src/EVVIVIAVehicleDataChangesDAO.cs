@@ -1,0 +1,4 @@
+public class EVVIVIAVehicleDataChangesDAO : EVVIVIAVoucherItemDAO<EVVIVIAVehicleDataChangesDTO> {
+	public EVVIVIAVehicleDataChangesDAO() : base("IdChange") {
+	}
+}
