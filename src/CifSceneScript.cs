@@ -27,7 +27,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 	
 	private string imageBase64;
 	
-	private string note;
+	private string note = string.Empty;
 	
 	private int intType = 0;
 	

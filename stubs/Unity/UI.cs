@@ -65,7 +65,14 @@ namespace UnityEngine.UI {
 
 	public class InputField : Selectable {
 		[SerializeField] string m_Text = "";
-		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public Text textComponent;
+		public string text {
+			get { return m_Text; }
+			set {
+				m_Text = value ?? "";
+				if (textComponent != null) textComponent.text = m_Text;
+			}
+		}
 	}
 
 	public class Slider : Selectable {
