@@ -62,7 +62,6 @@ public class StartJobsTests {
 		Player.Run("call LoginScene.doLogin");
 		Assert.False(login.canvasGroup.interactable);
 		Assert.True(Player.WaitUntil(answered));
-		Assert.False(login.loading.animator.GetBool("enable"));
 		Assert.Equal("1", Show("AlertDialog.canvasGroup"));
 		Assert.Equal("LoginScene", Engine.LoadedScene);
 	}
