@@ -53,6 +53,8 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
 
         } else if (serviceEventType == ServicesManager.ServiceEventType.InstallationAbort) {
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
+            ServicesManager.instance.RemoveEventListener(this);
+            ServicesManager.instance.AddEventListener(ServicesManager.ServiceEventType.Document, this);
             if (EvviviaResult.TransactionStatus == 0) {
                 UIUtil.GetMainPanelSwitch().GotoSearchVoucherPanel();
             }
@@ -150,8 +152,8 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
         }
     }
     public void DoAbort() {
-        // Removing this listener also drops the Document subscription, so only abort events reach
-        // DoEvent after this call.
+        // Removing this listener also drops the Document subscription until the abort reply, which
+        // registers it again.
         ServicesManager.instance.RemoveEventListener(this);
         ServicesManager.instance.AddEventListener(ServicesManager.ServiceEventType.InstallationAbort, this);
         PanelSwitch panelSwitch = UIUtil.GetMainPanelSwitch();

@@ -59,6 +59,8 @@ public class SendVehicleCheckDamages: MonoBehaviour, IServiceSend, IEventListene
 			}
 		} else if (ServicesManager.ServiceEventType.InstallationAbort ==  serviceEventType) {
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
+			ServicesManager.instance.RemoveEventListener (this);
+			ServicesManager.instance.AddEventListener (ServicesManager.ServiceEventType.VehicleDamage, this);
 			
 			if (evviviaEMobile.TransactionStatus == 0) {
 				UIUtil.GetMainPanelSwitch ().GotoSearchVoucherPanel();
@@ -160,8 +162,8 @@ public class SendVehicleCheckDamages: MonoBehaviour, IServiceSend, IEventListene
     }
     	
 	/// <summary>
-	/// The listener is removed and added again for InstallationAbort only, so later send results
-	/// for this step are no longer handled here.
+	/// The listener is removed and added again for InstallationAbort only; the abort reply
+	/// registers it again for this step's send results.
 	/// </summary>
 	public void DoAbort()
 	{

@@ -46,6 +46,8 @@ public class SendVehicleModification : MonoBehaviour, IServiceSend, IEventListen
 			}
 		} else if (ServicesManager.ServiceEventType.InstallationAbort ==  serviceEventType) {
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
+			ServicesManager.instance.RemoveEventListener (this);
+			ServicesManager.instance.AddEventListener (ServicesManager.ServiceEventType.VehicleModifications, this);
 
 			if (evviviaEMobile.TransactionStatus == 0) {
 				UIUtil.GetMainPanelSwitch().GotoSearchVoucherPanel();
@@ -106,8 +108,8 @@ public class SendVehicleModification : MonoBehaviour, IServiceSend, IEventListen
     }
 
 	/// <summary>
-	/// The listener is swapped to InstallationAbort only, so a later VehicleModifications result no
-	/// longer reaches this object.
+	/// The listener is swapped to InstallationAbort only; the abort reply swaps it back to
+	/// VehicleModifications.
 	/// </summary>
 	public void DoAbort()
 	{
