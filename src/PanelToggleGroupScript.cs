@@ -36,7 +36,7 @@ public class PanelToggleGroupScript : MonoBehaviour {
 			}
 			Toggle toggle = toggles[cause.Id - 1];
 			toggle.gameObject.SetActive(true);
-			Text label = toggle.GetComponentInChildren<Text>();
+			Text label = toggle.gameObject.GetComponentInChildren<Text>(true);
 			if (label != null && cause.FailureCauseLabelList != null) {
 				foreach (FailureCauseLabel causeLabel in cause.FailureCauseLabelList) {
 					if (causeLabel.Locale != null && causeLabel.Locale.StartsWith(language, StringComparison.OrdinalIgnoreCase)) {

@@ -62,6 +62,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			cardRFPanel.cardRFRowToRemove.btRemove.interactable = true;
 			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
+				cardRFPanel.CleanCard (cardRFPanel.cardRFRowToRemove, cardRFPanel.cardRFRowGameObjectToRemove);
 			} else {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
 				cardRFPanel.alertDialog.message.text = data.StatusDescription;
