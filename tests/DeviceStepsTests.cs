@@ -238,6 +238,7 @@ public class DeviceStepsTests : IDisposable {
 		Assert.True(Player.WaitUntil(() => Engine.Live<CifSceneScript>().First().panels[0].activeInHierarchy));
 		PanelToggleGroupScript causes = Engine.Live<PanelToggleGroupScript>().First();
 		Assert.Equal("Veicolo troppo danneggiato", causes.toggleDamage.GetComponentInChildren<Text>().text);
+		// Nothing enables Proceed on the CIF panel (CifSceneScript.AnimatorChangeCallback(0) disables it): its handler is called.
 		Do("set PanelToggleGroupScript.toggleNoFailure true");
 		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick");
 		WaitTitle("pageDocuments", "title_pageDocuments");
