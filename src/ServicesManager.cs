@@ -2415,6 +2415,7 @@ public class ServicesManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="www">Www.</param>
 	private void SetXEvviviaToken(WWW www) {
+		this.responseHeaders = www.responseHeaders;
 		if (www.responseHeaders.ContainsKey("X-EVVIVIA-TOKEN")) {
 			string newToken = www.responseHeaders["X-EVVIVIA-TOKEN"];
 			if (! this.token.Equals(newToken)) {
