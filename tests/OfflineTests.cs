@@ -34,10 +34,10 @@ public class OfflineTests {
 		}
 	}
 
-	static void OfflineLogin(string user) {
+	static void OfflineLogin(string user, string password) {
 		TestApp.Boot(keepData: true);
 		Player.Run("set LoginScene.workOffline true");
-		TestApp.Login(user, "any");
+		TestApp.Login(user, password);
 	}
 
 	static string Word(string page, string field) {
@@ -136,10 +136,10 @@ public class OfflineTests {
 		Search("cd4");
 		Assert.Equal(new[] { "4927810" }, Rows());
 
-		OfflineLogin(TestApp.USER);
+		OfflineLogin(TestApp.USER, TestApp.PASSWORD);
 		Assert.True(Player.WaitUntil(() => Rows().Length == 2));
 		Assert.Equal(new[] { "4927809", "4927810" }, Rows());
-		OfflineLogin("INST-7654321");
+		OfflineLogin("INST-7654321", "neri2024");
 		Assert.Empty(Rows());
 	}
 
@@ -238,7 +238,11 @@ public class OfflineTests {
 	public void ItemsStoredInOneRunAreSentByTheDaemonInALaterRun() {
 		TestApp.Boot();
 		Login();
-		OpenStored("CD456EF");
+		SaveVoucher("CD456EF");
+		OfflineLogin(TestApp.USER, TestApp.PASSWORD);
+		Player.Run("wait 0.6");
+		Player.Run("call ResultRowSearchVoucher#0.DoClick");
+		Player.Run("wait 1");
 		TestApp.StopServer();
 		Player.Run("set PanelToggleGroupScript.toggleDamage true");
 		Photo(0);
