@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 /// <summary>
 /// The steps from the OBU association on, each reached by logging in, searching and picking a voucher; what the
@@ -29,14 +30,6 @@ public class DeviceStepsTests : IDisposable {
 			string result = Player.Run(line);
 			Assert.False(result.StartsWith("error"), line + ": " + result);
 		}
-	}
-
-	static string Show(string path) {
-		return Player.Run("show " + path);
-	}
-
-	static string Word(string page, string field) {
-		return LanguageLoader.instance.GetWordByPageField(page, field);
 	}
 
 	static string Title() {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
+using static TestApp;
 
 /// <summary>Offline work: saved vouchers, the stored search, offline steps, going offline and the Daemon's sync.</summary>
 public class OfflineTests {
@@ -38,10 +39,6 @@ public class OfflineTests {
 		TestApp.Boot(keepData: true);
 		Player.Run("set LoginScene.workOffline true");
 		TestApp.Login(user, password);
-	}
-
-	static string Word(string page, string field) {
-		return LanguageLoader.instance.GetWordByPageField(page, field);
 	}
 
 	static string[] Rows() {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestApp;
 
 /// <summary>
 /// Voucher search and the installation steps of voucher 4927809, online, from the Main scene. What the app
@@ -32,10 +33,6 @@ public class SearchAndCheckTests : IDisposable {
 
 	static T Find<T>() where T : UnityEngine.Object {
 		return Engine.Live<T>().First(o => !Scenes.IsTemplate(Scenes.GameObjectOf(o)));
-	}
-
-	static string Word(string page, string field) {
-		return LanguageLoader.instance.GetWordByPageField(page, field);
 	}
 
 	static string Title {

@@ -4,13 +4,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 /// <summary>The start: login online and offline, wrong logins, help, settings and quit.</summary>
 public class StartJobsTests {
-
-	static string Show(string path) {
-		return Player.Run("show " + path);
-	}
 
 	// What the app prints while the action runs (the web view stand-in prints the URL it shows).
 	static string Printed(string action, Func<bool> until) {
@@ -25,10 +22,6 @@ public class StartJobsTests {
 			Console.SetOut(console);
 		}
 		return printed.ToString();
-	}
-
-	static string Word(string page, string field) {
-		return LanguageLoader.instance.GetWordByPageField(page, field);
 	}
 
 	[Fact]

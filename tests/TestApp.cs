@@ -62,6 +62,14 @@ public static class TestApp {
 		}
 	}
 
+	public static string Word(string page, string field) {
+		return LanguageLoader.instance.GetWordByPageField(page, field);
+	}
+
+	public static string Show(string path) {
+		return Player.Run("show " + path);
+	}
+
 	/// <summary>Logs in online through the login screen and waits for Main.</summary>
 	public static void Login(string user = USER, string password = PASSWORD) {
 		Player.Run("set LoginScene.txtUsername " + user);
