@@ -33,7 +33,7 @@ public static class Player {
 			} else if (Volatile.Read(ref ended) && lines.IsEmpty) {
 				break;
 			} else {
-				Frame();
+				Engine.Frame();
 				Thread.Sleep(1000 / 60);
 			}
 		}
@@ -105,7 +105,7 @@ public static class Player {
 			return "";
 		case "key":
 			Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
-			Frame();
+			Engine.Frame();
 			return "";
 		case "wait":
 			Engine.RunFrames(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -123,15 +123,7 @@ public static class Player {
 
 	static void Pointer(Vector2 position, bool down) {
 		Engine.SetPointer(position, down);
-		Frame();
-	}
-
-	static void Frame() {
-		try {
-			Engine.Frame();
-		} catch (Exception e) {
-			Console.WriteLine("error in frame: " + e);
-		}
+		Engine.Frame();
 	}
 
 	// "Type[#n]": the n-th live instance in creation order, else the first active one; prefab templates are not live.
