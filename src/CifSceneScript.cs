@@ -433,6 +433,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 		foreach (TakeNote note in notes) {
 			note.RemoveNote();
 		}
+		RemoveNote();
 
 		// Switch-off is allowed for a moment so every toggle in the group can be turned off, then
 		// disallowed again.

@@ -25,6 +25,7 @@ public class SearchVoucherToDisassembly : MonoBehaviour, IEventListener {
 
 	public void DoEvent (ServicesManager.ServiceEventType serviceEventType, System.Object obj) {
 		loading.ShowIndicator (false);
+		canvasGroup.interactable = true;
 		if (serviceEventType == ServicesManager.ServiceEventType.ForceDisassembly) {
 			OCTOEMobile data = (OCTOEMobile)obj;
 			// Only status 0 counts as success here, unlike the card screens that also accept 7.

@@ -79,14 +79,13 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
         // same row in both.
         docsImagesBase64 = new String[rowsTargetNotePhoto.Count];
         notesList = new String[rowsTargetNotePhoto.Count];
+        hasCounterpart = false;
         for (int i = 0; i < rowsTargetNotePhoto.Count; i++)
         {
             docsImagesBase64[i] = rowsTargetNotePhoto[i].imageBase64;
             notesList[i] = rowsTargetNotePhoto[i].note;
             if (rowsTargetNotePhoto[i].hasCounterpart)
             {
-                // hasCounterpart is never reset here, so once any row has it, it stays true for
-                // this component.
                 this.hasCounterpart = true;
             }
             if (docsImagesBase64[i] == null || docsImagesBase64[i].Equals(string.Empty))
