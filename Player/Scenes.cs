@@ -19,6 +19,8 @@ public static class Scenes {
 	// vehicle images have it, so that their children's local positions are image coordinates); children of
 	// "Prefabs" are prefab templates, never awake). Value:
 	// "name[,name...].member = value" (value: a literal, null, or object names, comma separated for arrays).
+	// Event wiring: "name[,name...].event += object.member", a persistent call of the event to the public method
+	// or property setter of the object's component that has it.
 	// An unset field named like an object below the component's GameObject points at it.
 	static readonly Dictionary<string, string[]> tables = new Dictionary<string, string[]> {
 		{ "LoginScene", new[] {
@@ -114,6 +116,8 @@ public static class Scenes {
 			"toggleInstallationFail.type = InstallationFail", "toggleInstallationFail.imageType = InstallationFail",
 			"toggleEngineerRisk.type = EngineerRisk", "toggleEngineerRisk.imageType = EngineerRisk",
 			"toggleClientUnwilled.type = ClientUnwilled", "toggleClientUnwilled.imageType = ClientUnwilled",
+			"toggleNoFailure,toggleNoShow,toggleDocument,toggleDamage,toggleTuning,toggleInstallationFail,toggleEngineerRisk,toggleClientUnwilled.onValueChanged += ProceedButton.interactable",
+			"toggleNoShow.onValueChanged += cifTimer.CallInvokeRepeating",
 			"Form < CIF", "CIF.panels = Form",
 			"documentProviderToggleGroup < Form : ToggleGroup",
 			"vehicleOSF < documentProviderToggleGroup : Toggle CifImageType", "vehicleOSR < documentProviderToggleGroup : Toggle CifImageType",
@@ -155,6 +159,7 @@ public static class Scenes {
 			"DamageListPanel.content = damageContent", "SeverityListPanel.content = severityContent",
 			"DamagePopup.prefabResultRowVehicleDamage = DamageRow", "DamagePopup.prefabResultRowVehicleSeverities = SeverityRow",
 			"DamageRow < Prefabs : Toggle LabelRefVehicleDamage SetDamage", "labelNameDamage < DamageRow : Text",
+			"DamageRow.onValueChanged += DamageRow.changeDamage", "SeverityRow.onValueChanged += SeverityRow.changeSeverity",
 			"SeverityRow < Prefabs : Toggle Image LabelRefVehicleDamage setSeverity",
 			"severityCheck < SeverityRow : Image", "severityLabel < SeverityRow : Text",
 			"SeverityRow.graphic = severityCheck", "SeverityRow.labelNameDamage = severityLabel",
@@ -281,7 +286,7 @@ public static class Scenes {
 			}
 			List<string> values = new List<string>();
 			foreach (string line in table) {
-				if (line.Contains(" = ")) {
+				if (line.Contains(" = ") || line.Contains(" += ")) {
 					values.Add(line);
 				} else {
 					CreateObject(line);
@@ -364,6 +369,10 @@ public static class Scenes {
 		}
 
 		void Assign(string line) {
+			if (line.Contains(" += ")) {
+				Wire(line);
+				return;
+			}
 			int eq = line.IndexOf(" = ");
 			string left = line.Substring(0, eq), value = line.Substring(eq + 3);
 			int dot = left.LastIndexOf('.');
@@ -381,6 +390,18 @@ public static class Scenes {
 				if (!found) {
 					Debug.LogWarning("Player: no member " + name + "." + member);
 				}
+			}
+		}
+
+		void Wire(string line) {
+			int plus = line.IndexOf(" += ");
+			string left = line.Substring(0, plus), right = line.Substring(plus + 4);
+			int dot = left.LastIndexOf('.'), to = right.LastIndexOf('.');
+			string member = right.Substring(to + 1);
+			Component target = Components(named[right.Substring(0, to)]).First(c => c.GetType().GetMember(member).Length > 0);
+			foreach (string name in left.Substring(0, dot).Split(',')) {
+				Component source = Components(named[name]).First(c => Member(c.GetType(), left.Substring(dot + 1)) != null);
+				((UnityEngine.Events.UnityEventBase)Get(source, Member(source.GetType(), left.Substring(dot + 1)))).AddPersistentListener(target, member);
 			}
 		}
 

@@ -231,37 +231,53 @@ public class DeviceStepsTests : IDisposable {
 		Assert.True(Player.WaitUntil(() => Engine.Live<CifSceneScript>().First().panels[0].activeInHierarchy));
 		PanelToggleGroupScript causes = Engine.Live<PanelToggleGroupScript>().First();
 		Assert.Equal("Veicolo troppo danneggiato", causes.toggleDamage.GetComponentInChildren<Text>().text);
-		// Nothing enables Proceed on the CIF panel (CifSceneScript.AnimatorChangeCallback(0) disables it): its handler is called.
+		Assert.Equal("False", Show("TopBar.ProceedButton.interactable"));
 		Do("set PanelToggleGroupScript.toggleNoFailure true");
-		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick");
+		Proceed();
 		WaitTitle("pageDocuments", "title_pageDocuments");
 
 		Do("call PanelSwitch.GotoSearchVoucherPanel", "wait 1.2");
 		Search(WITH_CIF);
 		Assert.True(Player.WaitUntil(() => Engine.Live<CifSceneScript>().First().panels[0].activeInHierarchy));
 		Input.location.Stop();
-		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick");
-		Assert.Equal(Word("cif", "choose_invalid") + "\n", Alert());
-		Do("set PanelToggleGroupScript.toggleNoShow true", "call CifNoShowTimer.CallInvokeRepeating", "wait 0.1");
+		Do("set CifNoShowTimer.timesecond 1", "set PanelToggleGroupScript.toggleNoShow true", "wait 0.1");
 		Assert.Contains(Word("cif", "no_show_left"), Show("CifNoShowTimer.timer"));
-		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick");
+		Proceed();
 		Assert.Equal(Word("cif", "time_invalid") + "\n", Alert());
-		Do("set PanelToggleGroupScript.toggleDamage true", "call ProceedScript.DoClick", "call YesNoDialog.YesClick");
+		Do("wait 1.5");
+		Proceed();
 		Assert.Equal(Word("cif", "image_missing") + "\n" + Word("cif", "gps_location_invalid") + "\n", Alert());
 
 		Input.location.Start();
 		Do("call TakePhoto.PromptTakePhoto", "wait 0.2");
-		Do("set PanelToggleGroupScript.toggleDocument true", "call ProceedScript.DoClick", "call YesNoDialog.YesClick");
+		Do("set PanelToggleGroupScript.toggleDocument true");
+		Proceed();
 		Assert.Equal(Word("cif", "document_missing") + "\n", Alert());
 		Do("set CifSceneScript.checkV5c true", "call TakeNote.DoTakeNote", "set NoteDialogBox.testoNote Libretto smarrito", "call NoteDialogBox.DoOk");
-		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick", "drag 100 120 400 150", "drag 600 120 900 150");
-		Do("call ProceedScript.DoClick", "call YesNoDialog.YesClick");
+		Proceed();
+		Do("drag 100 120 400 150", "drag 600 120 900 150");
+		Proceed();
 		Assert.Equal(Word("cif", "send_success"), Alert());
 		WaitTitle("pageSearchVoucher", "title_pageSearchVoucher");
 		Assert.Contains(WITH_CIF + " CIF failure: Documents missing, image type 5 photo of ", printed.ToString());
 		Assert.Contains(", at 45.4642;9.19 on ", printed.ToString());
 		Assert.Contains(", documents V5C_LOG, installer photo of ", printed.ToString());
 		Assert.Contains("note \"Libretto smarrito\"", printed.ToString());
+
+		// A second report starts from a reset form: no photo, and no note of the first.
+		Do("wait 1.2");
+		Search(WITH_CIF);
+		Assert.True(Player.WaitUntil(() => Engine.Live<CifSceneScript>().First().panels[0].activeInHierarchy));
+		Do("set PanelToggleGroupScript.toggleTuning true");
+		Proceed();
+		Assert.Equal(Word("cif", "image_missing") + "\n", Alert());
+		Do("call TakePhoto.PromptTakePhoto", "wait 0.2");
+		Proceed();
+		Do("drag 100 120 400 150", "drag 600 120 900 150");
+		Proceed();
+		Assert.Equal(Word("cif", "send_success"), Alert());
+		string second = printed.ToString().Split('\n').Single(l => l.Contains(" CIF failure: Vehicle modified"));
+		Assert.DoesNotContain("note", second);
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static TestApp;
 
@@ -121,6 +122,10 @@ public class SearchAndCheckTests : IDisposable {
 		Player.Run("call SearchVoucherToDisassembly.DoClickForceDisassembly");
 		Assert.Equal(Word("pageSearchVoucher", "mess_insert_search_param"), Message);
 		Player.Run("set SearchVoucherToDisassembly.txtCF NRANNA80A41F205X");
+		Player.Run("set SearchVoucherToDisassembly.txtPlate XX000XX");
+		Player.Run("call SearchVoucherToDisassembly.DoClickForceDisassembly");
+		Assert.True(Player.WaitUntil(() => Message == "The plate does not match voucher 4927812"));
+		Assert.True(Find<SearchVoucherToDisassembly>().canvasGroup.interactable, "the refused form stays locked");
 		Player.Run("set SearchVoucherToDisassembly.txtPlate GH012IJ");
 		Player.Run("call SearchVoucherToDisassembly.DoClickForceDisassembly");
 		Recorded("4927812 ForceDisassembly by INST-1234567 (installed by INST-7654321), reason 0, customer tax code NRANNA80A41F205X");
@@ -158,18 +163,24 @@ public class SearchAndCheckTests : IDisposable {
 	[Fact]
 	public void DocumentCheckSendsPhotosNotesAndTheCounterpartAnswer() {
 		OpenVoucher("CHECK_DOC");
+		DocumentRow(1).GetComponent<LabelRefDocumentCheck>().hasCounterpart();
+		Assert.Equal(Word("pageDocuments", "warning_doc_Counterpart"), Player.Run("show YesNoDialog.message"));
+		Player.Run("call YesNoDialog.YesClick");
 		Player.Run("call ProceedScript.DoClick");
 		Assert.Equal(Word("pageDocuments", "error_no_doc_insert") + "\nDriving licence\nVehicle registration document", Message);
 		Player.Run("call AlertDialog.CloseAlert");
+		Player.Run("call SendDocumentCheck.DoAbort");
+		Assert.True(Player.WaitUntil(() => Title == Word("pageSearchVoucher", "title_pageSearchVoucher")));
+		WaitForTheSearchPanel();
+		OpenVoucher("CHECK_DOC");
 		Photo(DocumentRow(0).GetComponentInChildren<TakePhoto>());
 		Note(DocumentRow(0).GetComponentInChildren<TakeNote>(), "Licence expires 2027");
 		Photo(DocumentRow(2).GetComponentInChildren<TakePhoto>());
 		DocumentRow(1).GetComponent<LabelRefDocumentCheck>().hasCounterpart();
-		Assert.Equal(Word("pageDocuments", "warning_doc_Counterpart"), Player.Run("show YesNoDialog.message"));
-		Player.Run("call YesNoDialog.YesClick");
+		Player.Run("call YesNoDialog.NoClick");
 		Proceed();
 		Recorded("4927809 CHECK_DOC documents: Driving licence: photo of ");
-		Recorded(" bytes, note \"Licence expires 2027\"; Driving licence counterpart: no photo, counterpart TRUE; Vehicle registration document: photo of ");
+		Recorded(" bytes, note \"Licence expires 2027\"; Driving licence counterpart: no photo, counterpart FALSE; Vehicle registration document: photo of ");
 		Assert.True(Player.WaitUntil(() => Title == Word("pageCheckVehicle", "title_pageCheckVehicle")));
 	}
 
@@ -204,16 +215,21 @@ public class SearchAndCheckTests : IDisposable {
 		OpenVoucher("CHECK_DAM");
 		Player.Run("press 500 400");
 		Player.Run("call VehicleCheckDamagesPanel.createNewPopup");
+		Player.Run("call CheckDamagesPrefab#0.DoOk");
+		Player.Run("press 300 300");
+		Player.Run("call VehicleCheckDamagesPanel.createNewPopup");
 		Player.Run("wait 0.2");
-		Engine.Live<SetDamage>().Single(d => d.GetComponent<LabelRefVehicleDamage>().labelNameDamage.text == "Dent").changeDamage();
-		Engine.Live<setSeverity>().Single(s => s.tag == "High").changeSeverity();
-		VehicleDamagePopup popup = Find<VehicleDamagePopup>();
+		// The rows' taps, through the toggles that the popup's prefab wires to SetDamage and setSeverity.
+		Engine.Live<SetDamage>().Last(d => d.GetComponent<LabelRefVehicleDamage>().labelNameDamage.text == "Dent").GetComponent<Toggle>().isOn = true;
+		Engine.Live<setSeverity>().Last(s => s.tag == "High").GetComponent<Toggle>().isOn = true;
+		VehicleDamagePopup popup = Engine.Live<VehicleDamagePopup>().Last();
 		Photo(popup.GetComponentInChildren<TakePhoto>());
 		Note(popup.GetComponentInChildren<TakeNote>(), "Dent on the door");
-		Player.Run("call CheckDamagesPrefab.DoOk");
-		Assert.Equal("0", Player.Run("show CheckDamagesPrefab.canvasGroup"));
+		Player.Run("call CheckDamagesPrefab#1.DoOk");
+		Assert.Equal("0", Player.Run("show CheckDamagesPrefab#1.canvasGroup"));
+		Assert.Equal("True", Player.Run("show TopBar.ProceedButton.interactable"));
 		Proceed();
-		Recorded("4927809 CHECK_DAM damages: Dent High at 366,368: photo of ");
+		Recorded("4927809 CHECK_DAM damages: Scratch Low at 366,368: no photo; Dent High at 166,468: photo of ");
 		Recorded(" bytes, note \"Dent on the door\"");
 		Assert.True(Player.WaitUntil(() => Title == Word("pageChangeAuto", "title_pageChangeAuto")));
 	}

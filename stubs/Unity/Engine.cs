@@ -217,6 +217,7 @@ namespace UnityEngine {
 
 		static object Remap(object v, Dictionary<Object, Object> map) {
 			if (v is Object o) return map.TryGetValue(o, out Object c) ? c : o;
+			if (v is Events.UnityEventBase e) return e.Remapped(map);
 			if (v is Array a) {
 				var r = (Array)a.Clone();
 				for (int i = 0; i < r.Length; i++) r.SetValue(Remap(a.GetValue(i), map), i);

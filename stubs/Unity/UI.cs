@@ -81,7 +81,11 @@ namespace UnityEngine.UI {
 	}
 
 	public class Toggle : Selectable {
+		public class ToggleEvent : Events.UnityEvent<bool> { }
+
 		public Graphic graphic;
+		// Invoked with the new value whenever isOn changes, also for a toggle that its group turns off.
+		public ToggleEvent onValueChanged = new ToggleEvent();
 		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] internal bool m_IsOn;
 		public ToggleGroup group {
@@ -91,11 +95,13 @@ namespace UnityEngine.UI {
 		public bool isOn {
 			get { return m_IsOn; }
 			set {
+				bool was = m_IsOn;
 				m_IsOn = value;
 				if (m_Group != null && IsActive() && (value || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))) {
 					m_IsOn = true;
 					m_Group.TurnOffOthers(this);
 				}
+				if (m_IsOn != was) onValueChanged.Invoke(m_IsOn);
 			}
 		}
 	}
@@ -106,7 +112,14 @@ namespace UnityEngine.UI {
 		IEnumerable<Toggle> Members { get { return Engine.Live<Toggle>().Where(t => t.group == this && t.IsActive()); } }
 		public IEnumerable<Toggle> ActiveToggles() { return Members.Where(t => t.isOn).ToList(); }
 		public bool AnyTogglesOn() { return Members.Any(t => t.isOn); }
-		internal void TurnOffOthers(Toggle on) { foreach (Toggle t in Members) if (t != on) t.m_IsOn = false; }
+		internal void TurnOffOthers(Toggle on) {
+			foreach (Toggle t in Members.ToList()) {
+				if (t != on && t.m_IsOn) {
+					t.m_IsOn = false;
+					t.onValueChanged.Invoke(false);
+				}
+			}
+		}
 	}
 
 	public class ScrollRect : UIBehaviour {
