@@ -397,11 +397,11 @@ public static class Scenes {
 			int plus = line.IndexOf(" += ");
 			string left = line.Substring(0, plus), right = line.Substring(plus + 4);
 			int dot = left.LastIndexOf('.'), to = right.LastIndexOf('.');
-			string member = right.Substring(to + 1);
+			string evt = left.Substring(dot + 1), member = right.Substring(to + 1);
 			Component target = Components(named[right.Substring(0, to)]).First(c => c.GetType().GetMember(member).Length > 0);
 			foreach (string name in left.Substring(0, dot).Split(',')) {
-				Component source = Components(named[name]).First(c => Member(c.GetType(), left.Substring(dot + 1)) != null);
-				((UnityEngine.Events.UnityEventBase)Get(source, Member(source.GetType(), left.Substring(dot + 1)))).AddPersistentListener(target, member);
+				object e = Components(named[name]).Select(c => Member(c.GetType(), evt) is MemberInfo m ? Get(c, m) : null).First(v => v != null);
+				((UnityEngine.Events.UnityEventBase)e).AddPersistentListener(target, member);
 			}
 		}
 
