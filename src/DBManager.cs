@@ -112,7 +112,14 @@ public class DBManager : MonoBehaviour
                     }
                 }
 
-                Debug.Log(string.Format("DBManager - UpgradeDB - Patch successull - {0}", patchFilePath));
+                if (upgradeError)
+                {
+                    Debug.LogError("DBManager - UpgradeDB - Error while upgrading");
+                }
+                else
+                {
+                    Debug.Log(string.Format("DBManager - UpgradeDB - Patch successull - {0}", patchFilePath));
+                }
             }
 
             else

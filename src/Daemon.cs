@@ -31,7 +31,7 @@ public class Daemon : MonoBehaviour, IEventListener
 
     /// <summary>
     /// Dictionary.Add throws if the key is already present, so an installer's entry must be removed
-    /// (in SendInstallerDocuments) before PopulateInstallerQueue runs again.
+    /// (in SendInstallerDocuments, or when its login is refused) before PopulateInstallerQueue runs again.
     /// </summary>
     private Dictionary<EVVIVIAInstallerDTO, IList<EVVIVIAVoucherDTO>> installer2voucher;
 	private Queue<EVVIVIAInstallerDTO> installerQueue;
@@ -111,8 +111,8 @@ public class Daemon : MonoBehaviour, IEventListener
                     {
 
 						// Peek, not Dequeue: the installer stays at the head until
-						// SendInstallerDocuments dequeues it, so a failed login retries the same
-						// installer.
+						// SendInstallerDocuments dequeues it, so a login that fails on the network
+						// retries the same installer.
 						EVVIVIAInstallerDTO inst = installerQueue.Peek();
 						loginDaemonState = DaemonState.Started;
 						// Re-registering for Login only keeps replies of other types from reaching
@@ -273,7 +273,9 @@ public class Daemon : MonoBehaviour, IEventListener
 			if (body.TransactionStatus == (int)TransactionStatusEnum.SUCCESS) {
 				loginDaemonState = DaemonState.Completed;
 			} else {
-				loginDaemonState = DaemonState.Failed;
+				// A refused login leaves this installer to the next pass, so the others are not blocked.
+				installer2voucher.Remove(installerQueue.Dequeue());
+				loginDaemonState = DaemonState.Idle;
 				timeoutSec = 2 * timeoutSec;
 			}
 
@@ -291,6 +293,7 @@ public class Daemon : MonoBehaviour, IEventListener
                 body.TransactionStatus == (int)TransactionStatusEnum.TECHNICAL_SUCCESS) {
 
 				timeoutSec = START_TIMEOUT_SEC;
+				retry = 0;
 				// This is the item SendDocument peeked. Deleting its row keeps it out of later
 				// queues and out of GetRemainingItems.
 				EVVIVIABaseDTO dto = voucherDocumentsQueueToSend.Dequeue();
@@ -329,12 +332,12 @@ public class Daemon : MonoBehaviour, IEventListener
                 //try again
 
                 if (retry >= MAX_RETRY) {
-                    // After MAX_RETRY (5) failed replies the voucher is skipped. retry goes back
-                    // to 0 only when SendInstallerDocuments handles a skip.
+                    // After MAX_RETRY (5) failed replies in a row the voucher is skipped. retry goes
+                    // back to 0 on a sent item and when SendInstallerDocuments handles a skip.
                     documentDaemonState = DaemonState.Skip;
                 } else {
                     retry++;
-                    timeoutSec = 2 * timeoutSec;
+                    timeoutSec = Math.Min(2 * timeoutSec, MAX_TIMEOUT_SEC);
                     documentDaemonState = DaemonState.Failed;
                 }
 
@@ -405,14 +408,17 @@ public class Daemon : MonoBehaviour, IEventListener
 								Debug.Log (e);
 							}
 							
-							// An exception marks the item Failed without changing retry or
+							// An exception counts as a failed reply for retry, without changing
 							// timeoutSec.
-							documentDaemonState = DaemonState.Failed;
+							documentDaemonState = retry >= MAX_RETRY ? DaemonState.Skip : DaemonState.Failed;
+							retry++;
 						}
 						
 					} else if (documentDaemonState == DaemonState.Skip) {
 						
-						vouchersSkippedList.Add(voucher.IdVoucher.ToString());
+						if (!vouchersSkippedList.Contains(voucher.IdVoucher.ToString())) {
+							vouchersSkippedList.Add(voucher.IdVoucher.ToString());
+						}
 						if (listener != null) {
 							listener.SendMessage("SkipVoucher");
 						}

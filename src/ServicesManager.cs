@@ -348,7 +348,7 @@ public class ServicesManager : MonoBehaviour {
 	/// <param name="voucherID">Voucher I.</param>
 	/// <param name="vin">Vin.</param>
 	private IEnumerator SearchVoucherCoroutine (string name, string surname, string plate, string voucherID,string vin, bool isCOV, bool isDisassembly, IEventListener sender) {
-		string parameters = string.Format("{0}_{1}_{2}_{3}_{4}", name, surname, plate, voucherID, vin);
+		string parameters = string.Format("{0}_{1}_{2}_{3}_{4}", WWW.EscapeURL(name), WWW.EscapeURL(surname), WWW.EscapeURL(plate), WWW.EscapeURL(voucherID), WWW.EscapeURL(vin));
 		
 		string uriText = string.Empty;
 		if (isCOV) {
@@ -1045,6 +1045,7 @@ public class ServicesManager : MonoBehaviour {
 	/// <param name="serial">Serial.</param>
 	/// <param name="sender">Sender.</param>
 	private IEnumerator SendOBUAssociationCoroutine(string voucherID, string imei, string serial, IEventListener sender) {
+		serial = WWW.EscapeURL(serial);
 		string uriText = string.Format ("/Dealer/Install/Association/{0}_{1}_{2}/Associate", voucherID, imei, serial);
 		string url = ServicesUtils.EnumToString(serverURL) + uriText;
 		
@@ -1058,7 +1059,6 @@ public class ServicesManager : MonoBehaviour {
 		form.AddField ("OBU", string.Empty);
 		
 		WWWUtil wwwUtil = new WWWUtil();
-        serial = WWW.EscapeURL(serial);
         url = ServicesUtils.EnumToString(serverURL) + uriText;
 
         yield return wwwUtil.WaitWWWisDone("SendOBUAssociationCoroutine", url, form.data, headers);
@@ -2303,7 +2303,7 @@ public class ServicesManager : MonoBehaviour {
 	private Dictionary<string, string> SetWWWForm(out WWWForm form, string uriText, ApplicationAcceptEnum appAccept) {
 		form = new WWWForm ();
 		string authorization = GetAuthorization(uriText);
-		DateTime date = System.DateTime.Now;
+		DateTime date = System.DateTime.UtcNow;
 		string dateString = string.Format ("{0:r}", date);
 		
 		Dictionary<string, string> headers = form.headers;
@@ -2331,7 +2331,7 @@ public class ServicesManager : MonoBehaviour {
 	private Dictionary<string, string> SetWWWGET(out WWWForm form, string uriText, ApplicationAcceptEnum appAccept) {
 		form = new WWWForm ();
 		string authorization = GetAuthorizationGET(uriText);
-		DateTime date = System.DateTime.Now;
+		DateTime date = System.DateTime.UtcNow;
 		string dateString = string.Format ("{0:r}", date);
 		
 		Dictionary<string, string> headers = form.headers;
@@ -2415,7 +2415,10 @@ public class ServicesManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="www">Www.</param>
 	private void SetXEvviviaToken(WWW www) {
-		this.responseHeaders = www.responseHeaders;
+		this.responseHeaders = new Dictionary<string, string>(www.responseHeaders);
+		if (!this.responseHeaders.ContainsKey("X-EVVIVIA-REQUEST-ID")) {
+			this.responseHeaders["X-EVVIVIA-REQUEST-ID"] = string.Empty;
+		}
 		if (www.responseHeaders.ContainsKey("X-EVVIVIA-TOKEN")) {
 			string newToken = www.responseHeaders["X-EVVIVIA-TOKEN"];
 			if (! this.token.Equals(newToken)) {

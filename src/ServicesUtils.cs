@@ -92,7 +92,7 @@ public class ServicesUtils {
 
 	public long TimeIntervalSince1970Ms() {
 		DateTime t0 = new DateTime(1970, 1, 1);
-		DateTime t1 = DateTime.Now;
+		DateTime t1 = DateTime.UtcNow;
 
 		long timeIntervalSince1970 = (long)((t1 - t0)).TotalMilliseconds;
 		return timeIntervalSince1970;
@@ -100,7 +100,7 @@ public class ServicesUtils {
 
 	public long TimeIntervalSince1970Sec() {
 		DateTime t0 = new DateTime(1970, 1, 1);
-		DateTime t1 = DateTime.Now;
+		DateTime t1 = DateTime.UtcNow;
 
 		long timeIntervalSince1970 = (long)((t1 - t0)).TotalSeconds;
 		return timeIntervalSince1970;
@@ -120,7 +120,7 @@ public class ServicesUtils {
 	public void GetEVVIVIADocuments(out EVVIVIADocument[] EVVIVIADocumentArr) {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;
-		EVVIVIADocumentArr = new EVVIVIADocument[mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADocuments[0].EVVIVIADocument.Length];
+		EVVIVIADocumentArr = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADocuments[0].EVVIVIADocument;
 		foreach (EVVIVIADocuments documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADocuments) {
 			string lang = documents.Locale.ToUpper();
 			if (lang.Equals("GB"))
@@ -132,7 +132,7 @@ public class ServicesUtils {
 	public void GetEVVIVIAAutoChanges(out EVVIVIATypeAutoChange[] TypeAutoChangeArr) {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
-		TypeAutoChangeArr = new EVVIVIATypeAutoChange[mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges[0].EVVIVIATypeAutoChange.Length];
+		TypeAutoChangeArr = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges[0].EVVIVIATypeAutoChange;
 		foreach (EVVIVIATypeAutoChanges documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges) {
 			string lang = documents.Locale.ToUpper();			
 			if (lang.Equals("GB"))
@@ -144,7 +144,7 @@ public class ServicesUtils {
 	public void GetEVVIVIAAutoDamages(out EVVIVIADamage[] VehicleDamage) {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
-		VehicleDamage = new EVVIVIADamage[mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages[0].EVVIVIADamage.Length];
+		VehicleDamage = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages[0].EVVIVIADamage;
 		foreach (EVVIVIADamages documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages) {
 			string lang = documents.Locale.ToUpper();			
 			if (lang.Equals("GB"))
@@ -156,7 +156,7 @@ public class ServicesUtils {
 	public void GetEVVIVIADamageSevereties(out EVVIVIADamageSeverities EVVIVIADamageSeverities) {	
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;
-		EVVIVIADamageSeverities = new EVVIVIADamageSeverities();
+		EVVIVIADamageSeverities = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamageSeverities[0];
 		foreach (EVVIVIADamageSeverities documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamageSeverities) {
 			string lang = documents.Locale.ToUpper();			
 			if (lang.Equals("GB"))
@@ -178,7 +178,7 @@ public class ServicesUtils {
 	public void GetEVVIVIASurvery(out EVVIVIAQuestion[] surveries) {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
-		surveries = new EVVIVIAQuestion[mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery[0].EVVIVIAQuestion.Length];
+		surveries = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery[0].EVVIVIAQuestion;
 		foreach (EVVIVIASurvery documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery) {
 			string lang = documents.Locale.ToUpper();			
 			if (lang.Equals("GB"))

@@ -37,7 +37,7 @@ public class XMLConnection : MonoBehaviour
         Dictionary<string, string> headers = form.headers;
         const string fieldObjContentType = "Accept";
         headers[fieldObjContentType] = "application/xml";
-        DateTime date = DateTime.Now;
+        DateTime date = DateTime.UtcNow;
         string sDate = string.Format("{0:r}", date);
         const string fieldObjDate = "Date";
         headers[fieldObjDate] = sDate;

@@ -43,9 +43,17 @@ public class DatabaseTests {
 
 	[Fact]
 	public void SaveVoucherTwiceUpdatesAndKeepsInstallerAndStartDate() {
-		Assert.Equal(ServicesManager.SQLStatementTypeEnum.INSERT, SaveVoucher());
+		string zone = System.Environment.GetEnvironmentVariable("TZ");
+		System.Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		System.TimeZoneInfo.ClearCachedData();
+		try {
+			Assert.Equal(ServicesManager.SQLStatementTypeEnum.INSERT, SaveVoucher());
+		} finally {
+			System.Environment.SetEnvironmentVariable("TZ", zone);
+			System.TimeZoneInfo.ClearCachedData();
+		}
 		long startDate = Stored().startDate;
-		Assert.True(startDate > 0);
+		Assert.InRange(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - startDate, 0, 60000);
 		System.Threading.Thread.Sleep(5);
 		services.evviviaMobileVoucher.Plate.Value = "ZZ999ZZ";
 		Assert.Equal(ServicesManager.SQLStatementTypeEnum.UPDATE, SaveVoucher());

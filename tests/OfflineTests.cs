@@ -232,6 +232,24 @@ public class OfflineTests {
 	}
 
 	[Fact]
+	public void TheDaemonPassesOverARefusedInstallerAndAVoucherWhoseItemCannotBeSent() {
+		TestApp.Boot();
+		DBManager db = DBManager.instance;
+		db.InstallerDAO.insert(new EVVIVIAInstallerDTO { Username = "INST-7654321", Password = "outdated" });
+		Login();
+		db.InstallerDAO.insert(new EVVIVIAInstallerDTO { Username = TestApp.USER, Password = TestApp.PASSWORD });
+		foreach (long id in new long[] { 4927809, 4927810 }) {
+			db.VoucherDAO.insert(new EVVIVIAVoucherDTO { IdVoucher = id, Completed = true }, 1, TestApp.USER);
+		}
+		// A document of a type that the login's list does not have: sending it throws every time.
+		db.DocumentDAO.insert(new EVVIVIADocumentDTO { IdDocument = 1, VoucherID = "4927809", recordIndex = 9, lastIndex = true });
+		db.DataChangesDAO.insert(new EVVIVIAVehicleDataChangesDTO { IdChange = 1, VoucherID = "4927810", km = "1000", plate = "CD456EF" });
+		Assert.True(Player.WaitUntil(() => StoredVoucher(4927810) == null, 60));
+		Assert.Equal(new[] { "VEHICLE_DATA_EDIT km 1000, plate CD456EF" }, Recorded("4927810"));
+		Assert.Equal(1, Stored(4927809));
+	}
+
+	[Fact]
 	public void ItemsStoredInOneRunAreSentByTheDaemonInALaterRun() {
 		TestApp.Boot();
 		Login();

@@ -110,6 +110,8 @@ public class SearchAndCheckTests : IDisposable {
 		Assert.Equal("Luca", Player.Run("show ResultRowSearchVoucher#0.labelName"));
 		Search("txtPlate ZZ999ZZ");
 		Assert.Equal("No voucher found", Message);
+		Search("txtName Mario", "txtSurname Rossi/Bianchi");
+		Assert.Equal("No voucher found", Message);
 		Assert.DoesNotContain(Engine.Live<ResultRowSearchVoucher>(), r => !Scenes.IsTemplate(r.gameObject));
 	}
 

@@ -9,11 +9,13 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 
@@ -74,7 +76,8 @@ public class BackendServer {
 
 	async Task Handle(HttpContext ctx) {
 		string body = await new StreamReader(ctx.Request.Body, Encoding.UTF8).ReadToEndAsync();
-		string path = ctx.Request.Path.Value ?? "";
+		// The path as sent, so that an escaped "/" in a parameter stays inside it.
+		string path = new Uri(new Uri("http://localhost"), ctx.Features.Get<IHttpRequestFeature>().RawTarget).AbsolutePath;
 		if (path.EndsWith("/PollDiagnostics")) {
 			await Task.Delay(500);
 		}
@@ -138,7 +141,7 @@ public class BackendServer {
 
 	OCTOEMobile Search(Match m, Request r, Voucher _) {
 		string installer = SessionInstaller(r);
-		string[] p = m.Groups["p"].Value.Split('_');
+		string[] p = m.Groups["p"].Value.Split('_').Select(HttpUtility.UrlDecode).ToArray();
 		if (installer == null) {
 			return Fail("Not logged in");
 		}
@@ -276,7 +279,7 @@ public class BackendServer {
 
 	#region The OBU: association, position, diagnostics, card RF
 	OCTOEMobile Associate(Match m, Request r, Voucher v) {
-		string imei = m.Groups["imei"].Value, serial = m.Groups["serial"].Value;
+		string imei = m.Groups["imei"].Value, serial = HttpUtility.UrlDecode(m.Groups["serial"].Value);
 		if (imei.Length != 15 || !imei.All(char.IsDigit)) {
 			return Fail("The IMEI must be 15 digits");
 		}
