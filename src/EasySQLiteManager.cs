@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -146,6 +147,9 @@ public class EasySQLiteManager : MonoBehaviour
 	[DllImport("sqlite3", EntryPoint = "sqlite3_bind_int64")]
 	private static extern int sqlite3_bind_int64(IntPtr stmHandle, int iParam, long value);
 
+	[DllImport("sqlite3", EntryPoint = "sqlite3_get_autocommit")]
+	private static extern int sqlite3_get_autocommit(IntPtr db);
+
 	public bool isDebug;
 
 	public EasySQLiteManager.EnumAndroidPathSetting androidPathSetting;
@@ -215,8 +219,8 @@ public class EasySQLiteManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Uses the runtime type for the attribute lookup but typeof(T) for the fallback name. When T
-	/// is object, as in Put, a class without TableName therefore falls back to "Object".
+	/// Uses the runtime type for the attribute lookup and for the fallback name, so that Put, whose
+	/// T is object, still names the model's own table.
 	/// </summary>
 	public string GetTableName<T>(T model)
 	{
@@ -228,7 +232,7 @@ public class EasySQLiteManager : MonoBehaviour
 		}
 		else
 		{
-			result = typeof(T).Name;
+			result = model.GetType().Name;
 		}
 		return result;
 	}
@@ -252,7 +256,8 @@ public class EasySQLiteManager : MonoBehaviour
 	/// Column names come from auto-property backing fields, "&lt;Name&gt;k__BackingField" becomes
 	/// "Name". Any field without a '&lt;' in its name makes Substring throw. Strings are quoted
 	/// with ' doubled, so O'Neil is written as 'O''Neil'. A null string is written as '' rather
-	/// than NULL. Booleans are written as 1 or 0, and every other type is written through ToString.
+	/// than NULL. Booleans are written as 1 or 0, and every other type is written through ToString
+	/// in the invariant culture, so that a decimal separator is always '.'.
 	/// </summary>
 	public bool Insert<T>(T model)
 	{
@@ -293,7 +298,7 @@ public class EasySQLiteManager : MonoBehaviour
 				stringBuilder2.Append(",");
 				break;
 			default:
-				stringBuilder2.Append(fields[i].GetValue(model));
+				stringBuilder2.Append(Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture));
 				stringBuilder2.Append(",");
 				break;
 			}
@@ -355,7 +360,7 @@ public class EasySQLiteManager : MonoBehaviour
 				{
 					fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1),
 					" = ",
-					fields[i].GetValue(model),
+					Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture),
 					","
 				}));
 				if (customAttribute != null)
@@ -520,8 +525,7 @@ public class EasySQLiteManager : MonoBehaviour
 	/// <summary>
 	/// Runs one INSERT per item inside a single BEGIN/COMMIT, keeping the connection open between
 	/// rows. The column list comes from list[0], so every item must have the same shape. A failed
-	/// row closes the connection, and the later inserts and the COMMIT then reopen it outside that
-	/// transaction.
+	/// row (a constraint, say) is left out, and the other rows are committed together.
 	/// </summary>
 	public void InsertAll<T>(List<T> list)
 	{
@@ -576,7 +580,7 @@ public class EasySQLiteManager : MonoBehaviour
 						stringBuilder3.Append(",");
 						break;
 					default:
-						stringBuilder3.Append(fieldInfo2.GetValue(current));
+						stringBuilder3.Append(Convert.ToString(fieldInfo2.GetValue(current), CultureInfo.InvariantCulture));
 						stringBuilder3.Append(",");
 						break;
 					}
@@ -717,7 +721,7 @@ public class EasySQLiteManager : MonoBehaviour
 
 	/// <summary>
 	/// Leaves the connection open on success so that BEGIN and the following statements share one
-	/// connection. A failure closes it.
+	/// connection. A failure closes it, unless a transaction is still open on it.
 	/// </summary>
 	public bool ExecuteWithoutClose(string query)
 	{
@@ -739,7 +743,10 @@ public class EasySQLiteManager : MonoBehaviour
 				UnityEngine.Debug.Log("queryerror:" + query);
 				UnityEngine.Debug.LogError("Could not execute SQL statement._" + Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_errmsg(this.connection)));
 				this.Finalize(stmHandle);
-				this.Close();
+				if (EasySQLiteManager.sqlite3_get_autocommit(this.connection) != 0)
+				{
+					this.Close();
+				}
 				result = false;
 			}
 			else
@@ -810,14 +817,14 @@ public class EasySQLiteManager : MonoBehaviour
 					case TypeCode.Int32:
 					{
 						int value = EasySQLiteManager.sqlite3_column_int(stmHandle, k);
-						dictionary[array[k]].SetValue(item, value);
+						dictionary[array[k]].SetValue(item, typeCode == TypeCode.Int16 ? (object)(short)value : value);
 						break;
 					}
 					case TypeCode.Int64:
 					{
 						// Int64 is read as text and parsed, keeping all 64 bits. A NULL value
-						// makes PtrToStringAnsi return null, and long.Parse then throws.
-						long value2 = long.Parse(Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k)));
+						// makes PtrToStringAnsi return null, which reads as 0, as for Int32.
+						long value2 = long.Parse(Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k)) ?? "0");
 						dictionary[array[k]].SetValue(item, value2);
 						break;
 					}
@@ -968,8 +975,9 @@ public class EasySQLiteManager : MonoBehaviour
 				this.Init();
 			}
 			// sqlite3_open creates a new empty file if the path is missing. The file check just
-			// above runs Init first, so the bundled copy is used instead.
-			if (EasySQLiteManager.sqlite3_open(this.dataBasePath, out this.connection) != 0)
+			// above runs Init first, so the bundled copy is used instead; if that copy failed, the
+			// database is not opened.
+			if (!this.HasDatabaseFile() || EasySQLiteManager.sqlite3_open(this.dataBasePath, out this.connection) != 0)
 			{
 				UnityEngine.Debug.LogError("Could not open database file:" + this.dataBasePath);
 			}
@@ -1057,13 +1065,13 @@ public class EasySQLiteManager : MonoBehaviour
 			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				// Calling getExternalFilesDir(null) asks for the app's root external directory.
-				// When no storage is mounted, Android returns null.
+				// When no storage is mounted, Android returns null, and so does this method.
 				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getExternalFilesDir", new object[]
 				{
 					null
 				}))
 				{
-					canonicalPath = androidJavaObject2.Call<string>("getCanonicalPath", new object[0]);
+					canonicalPath = (androidJavaObject2 != null) ? androidJavaObject2.Call<string>("getCanonicalPath", new object[0]) : null;
 				}
 			}
 		}

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,6 +17,13 @@ public class DatabaseTests {
 		PlayerPrefs.SetString(ServicesManager.USERNAME_KEY, "inst-1");
 		PlayerPrefs.SetString(ServicesManager.PASSWORD_KEY, "pw1");
 		services.evviviaMobileVoucher = Voucher(12345, "Mario", "O'Neil");
+	}
+
+	class Reading {
+		[EasySQLiteManager.PrimaryKey]
+		public long Id { get; set; }
+		public short Code { get; set; }
+		public double Value { get; set; }
 	}
 
 	static EVVIVIAVoucher Voucher(long id, string name, string surname) {
@@ -93,5 +102,25 @@ public class DatabaseTests {
 		Assert.True(services.VoucherCompleted());
 		Assert.Equal(12345, DBManager.instance.VoucherDAO.selectVoucherCompleted("INST-1").Single().IdVoucher);
 		Assert.Empty(services.SearchVoucherStored("", "", "", "", ""));
+	}
+
+	[Fact]
+	public void AModelWithoutTableNameIsPutInAnyCultureReadBackAndInsertedInBulk() {
+		EasySQLiteManager db = DBManager.instance.manager;
+		Assert.True(db.ExecuteNonQuery("CREATE TABLE Reading (Id INTEGER PRIMARY KEY NOT NULL, Code INTEGER, Value REAL)"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+		try {
+			db.Put(new Reading { Id = 1, Code = 7, Value = 1.5 });
+			db.Put(new Reading { Id = 1, Code = 7, Value = 2.5 });
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
+		Reading stored = db.Select<Reading>("SELECT * FROM Reading").Single();
+		Assert.Equal(7, stored.Code);
+		Assert.Equal(2.5, stored.Value);
+		Assert.Equal(0, db.Select<Reading>("SELECT MAX(Id) AS Id FROM Reading WHERE Code = 0").Single().Id);
+		db.InsertAll(new List<Reading> { new Reading { Id = 2 }, stored, new Reading { Id = 3 } });
+		Assert.Equal(new long[] { 1, 2, 3 }, db.Select<Reading>("SELECT Id FROM Reading ORDER BY Id").Select(r => r.Id));
 	}
 }
