@@ -84,7 +84,7 @@ public class BitMask
         foreach (var bitmask in bitmaskList)
         {
 
-            // Entries are compared exactly as split from the raw string, with no trimming.
+            // Entries come trimmed, so codes written with spaces after the commas still match.
             if (bitmask.Equals(bitmaskDesiderata))
             {
                 break;

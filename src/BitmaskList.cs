@@ -58,11 +58,12 @@ public class BitmaskList
     }
    
     /// <summary>
-    /// Returns a fresh split of the raw text each time. These entries are not trimmed, unlike List.
+    /// Returns a fresh split of the raw text each time, trimmed as List is.
     /// </summary>
     public string[] GetFullBitmaskList()
     {
         string[] values = StringValue.Split(',');
+        TrimArray(values);
 
         return values;
     }

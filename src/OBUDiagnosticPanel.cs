@@ -111,7 +111,7 @@ public class OBUDiagnosticPanel : MonoBehaviour, IAnimatorEventListener, IEventL
 					if (sottoQuadro.ToLower().Equals(OBU_DIAGNOSTIC_TRUE))
 					{
 						Field field = retObj.EVVIVIABody.EVVIVIAResult.QuadroNextState;
-						if ( field != null)  
+						if ( field != null && field.Value != null)  
 						{
 							lblCarControlPanel.gameObject.SetActive(true);
 							

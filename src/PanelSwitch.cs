@@ -331,18 +331,20 @@ public class PanelSwitch : MonoBehaviour, AlertDialogCallback, IEventListener, I
 					this.topBar.title.GetComponent<Text>().text = LanguageLoader.instance.GetWordByPageField ("pageSignature", "title_pageSignature");
 					break;
 				case BitMask.OperationEnum.Survey :
-					// With no login body or no survey configured, the survey step ends the job by
-					// going back to search.
+					// With no login body or no survey configured, the survey step is skipped as the
+					// offline diagnostic is; as the last step, that ends the job.
 					if ( ServicesManager.instance.evviviaMobileLogin.EVVIVIABody != null){
 						EVVIVIASurvery[] surveries = ServicesManager.instance.evviviaMobileLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery;
 						if (surveries != null && surveries.Length > 0) {
 							animatorNumber = MainPanelNumberAnimatorEnum.Survery;
 							this.topBar.title.GetComponent<Text>().text = LanguageLoader.instance.GetWordByPageField ("pageSurvey", "title_pageSurvey");
 						} else {
-							this.GotoSearchVoucherPanel();
+							animatorNumber = MainPanelNumberAnimatorEnum.NotFound;
+							this.GotoNextPanel();
 						}
 					} else {
-						this.GotoSearchVoucherPanel();
+						animatorNumber = MainPanelNumberAnimatorEnum.NotFound;
+						this.GotoNextPanel();
 					}
 					break;
 				}

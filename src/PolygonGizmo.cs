@@ -15,8 +15,8 @@ public class PolygonGizmo : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Draws the collider outline in the editor. Each point is rotated about the local origin,
-	/// scaled by the parent and own scale, then offset by the world position.
+	/// Draws the collider outline in the editor. Each point is scaled by the parent and own scale,
+	/// rotated about the local origin, then offset by the world position.
 	/// </summary>
 	void OnDrawGizmos() {
 		PolygonCollider2D collider = GetComponent<PolygonCollider2D>();
@@ -35,11 +35,10 @@ public class PolygonGizmo : MonoBehaviour {
 					scaleY = transform.parent.localScale.y;
 				}
 			
-				// Rotation comes before scaling, so scale is applied along the world axes and not
-				// along the rotated local axes.
-				v[i] = RotatePointAroundPivot(v[i], Vector3.zero, transform.rotation);
-
+				// Scaling comes before rotation, so scale is applied along the local axes.
 				v[i] = new Vector2(v[i].x * scaleX * transform.localScale.x, v[i].y * scaleY * transform.localScale.y);
+
+				v[i] = RotatePointAroundPivot(v[i], Vector3.zero, transform.rotation);
 			}
 
 			//draw last line

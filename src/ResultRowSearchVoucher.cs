@@ -28,12 +28,11 @@ public class ResultRowSearchVoucher : MonoBehaviour {
 
 
 	/// <summary>
-	/// Marks the voucher offline whatever value is passed; only the save button depends on the
-	/// flag.
+	/// A saved voucher is worked offline and its save button is disabled.
 	/// </summary>
 	public void SetIsVoucherSaved (bool value) {
 		this.btSaveVoucher.interactable = !value;
-		EvviviaVoucher.isOffline = true;
+		EvviviaVoucher.isOffline = value;
 	}
 
 

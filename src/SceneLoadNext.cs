@@ -16,7 +16,7 @@ public class SceneLoadNext : MonoBehaviour {
 	public void LoadNextScene()
     {
 		// The next scene gets an empty parameter dictionary and is pushed on the stack.
-		IDictionary dict = new Dictionary<string, string>();
+		IDictionary dict = new Dictionary<object, object>();
 		SceneParam scnParam = new SceneParam(sceneName, dict);
 
         sharedSceneManager.LoadScene(scnParam);

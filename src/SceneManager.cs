@@ -69,10 +69,13 @@ public class SceneManager : MonoBehaviour
 
 		SceneParam sceneParam = null;
 
-		// Any name other than SCENE_MAIN pops the current scene and loads the one now on top.
+		// Any name other than SCENE_MAIN pops the current scene and loads the one now on top; the
+		// login entry at the bottom is never popped.
 		if (!forceSceneName.Equals(SCENE_MAIN)) {
 			if (sceneStack.Count > 0) {
-				this.sceneStack.Pop ();
+				if (sceneStack.Count > 1) {
+					this.sceneStack.Pop ();
+				}
 
 
 				sceneParam = sceneStack.Peek ();

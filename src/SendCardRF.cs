@@ -138,7 +138,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 	}
 
 	public void DoRemoveAllCards () {
-		// The indicator is shown before the confirmation dialog. Only a later reply turns it off.
+		// The indicator is shown before the confirmation dialog. A later reply, or No, turns it off.
 		cardRFPanel.topBar.LoadingScript.ShowIndicator (true);
 		yesNoDialogOperationDesired = yesNoDialogOperationEnum.removeAllCards;
 		yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField ("pageCardRF", "fld_removeAllCards_confirm");
@@ -188,6 +188,8 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			}
 			break;
 		case YesNoDialog.YesNoDialogButtonEnum.NO:
+			cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
+			EnableButton (true, true);
 			break;
 		}
 	}

@@ -63,7 +63,9 @@ public class SyncButtonScript : MonoBehaviour
 			warningAnimator.SetBool(ANIMATOR_WARNING_PARAM_NAME, false);
 			popoverAnimator.SetBool(ANIMATOR_POPOVER_PARAM_NAME, true);
 
-			// HidePopOver is invoked by name after POPOVER_DURATION_SEC (4 s).
+			// HidePopOver is invoked by name after POPOVER_DURATION_SEC (4 s); an earlier pending
+			// hide is cancelled first.
+			CancelInvoke("HidePopOver");
 			Invoke("HidePopOver", POPOVER_DURATION_SEC);
 		}
 	}

@@ -101,8 +101,8 @@ public class TakePhoto : MonoBehaviour {
 		ImageBase64 = EtceteraAndroid.getScaledImageBase64AtPath(imagePath, -1, -1, jpgQualityAndroid);
 		string thumbImageBase64 = EtceteraAndroid.getScaledImageBase64AtPath(imagePath, (int)rTransform.rect.width, (int)rTransform.rect.height, jpgQualityAndroid);
 
-		File.Delete(Application.persistentDataPath + "temp.txt");
-		File.WriteAllText(Application.persistentDataPath + "temp.txt", ImageBase64);
+		File.Delete(Application.persistentDataPath + "/temp.txt");
+		File.WriteAllText(Application.persistentDataPath + "/temp.txt", ImageBase64);
 
 		StartCoroutine(ImageLoadedCoroutine(thumbImageBase64));
 	}

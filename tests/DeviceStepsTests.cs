@@ -176,6 +176,9 @@ public class DeviceStepsTests : IDisposable {
 		Assert.True(Player.WaitUntil(() => panel.btStatus.interactable));
 		Do("call SendCardRF.DoStateRequest");
 		Assert.True(Player.WaitUntil(() => panel.lblLearningState.text == "OFF"));
+		Do("call SendCardRF.DoRemoveAllCards", "call YesNoDialog.NoClick");
+		Assert.True(panel.btRemoveAll.interactable && panel.btStatus.interactable, "No left the buttons disabled");
+		Assert.False(panel.topBar.LoadingScript.animator.GetBool("enable"));
 		Do("call SendCardRF.DoRemoveAllCards", "call YesNoDialog.YesClick");
 		Assert.True(Player.WaitUntil(() => panel.btRemoveAll.interactable));
 		Do("call SendCardRF.DoStateRequest");
@@ -194,6 +197,13 @@ public class DeviceStepsTests : IDisposable {
 		Proceed();
 		Assert.Equal(Word("common", "voucher_online_end"), Alert());
 		Assert.Contains(ALL_STEPS + " SURVEY Was the vehicle ready on time? yes; Was the customer present? no", printed.ToString());
+		WaitTitle("pageSearchVoucher", "title_pageSearchVoucher");
+
+		// With no survey configured the step is skipped, which ends the voucher.
+		Open(ALL_STEPS, "FINAL_REPORT");
+		ServicesManager.instance.evviviaMobileLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery = null;
+		Do("call PanelSwitch.GotoNextPanel");
+		Assert.Equal(Word("common", "voucher_online_end"), Alert());
 		WaitTitle("pageSearchVoucher", "title_pageSearchVoucher");
 	}
 

@@ -141,6 +141,11 @@ public class SearchAndCheckTests : IDisposable {
 		Assert.Equal("True", Player.Run("show TopBar.slider"));
 		Assert.Equal("0", Player.Run("show Slider.value"));
 		Assert.Equal("Driving licence", Player.Run("show LabelRefDocumentCheck#0.labelNameDocument"));
+		// A step list written with spaces after the commas counts the same steps.
+		BitmaskList steps = ServicesManager.instance.evviviaMobileVoucher.BitmaskList;
+		steps.StringValue = steps.StringValue.Replace(",", ", ");
+		Player.Run("call PanelSwitch.GotoNextPanel");
+		Assert.Equal("1", Player.Run("show Slider.value"));
 		Player.Run("call PanelSwitch.GotoSearchVoucherPanel");
 		Assert.Equal(Word("pageSearchVoucher", "title_pageSearchVoucher"), Title);
 		Assert.True(Player.WaitUntil(() => Find<SearchVoucher>().gameObject.activeSelf && !Find<DocumentCheck>().gameObject.activeSelf));

@@ -86,6 +86,7 @@ public class StartJobsTests {
 		string printed = Printed("call LoginScene.doHelp", () => Engine.LoadedScene == "HelpScene");
 		Assert.Contains("web view: http://faq.example/faq/" + lang + "/faq_vehicle_check.html", printed);
 		Player.Run("call SceneLoadPrevious.LoadPreviousScene");
+		Assert.Equal("", Player.Run("call SceneLoadPrevious.LoadPreviousScene"));
 		Assert.True(Player.WaitUntil(() => Engine.LoadedScene == "LoginScene" && Engine.Live<LoginScene>().Any()));
 		Player.Run("wait 0.2");
 
