@@ -209,14 +209,16 @@ public class OfflineTests {
 		EVVIVIAVoucherDTO rejected = StoredVoucher(4927811);
 		rejected.Completed = true;
 		DBManager.instance.VoucherDAO.update(rejected);
-		Player.Run("set Daemon.retry 4"); // the last of its retries: the full backoff takes two minutes
 		OpenStored("CD456EF");
 		Player.Run("set PanelToggleGroupScript.toggleNoFailure true");
 		Assert.Equal("Documents", Proceed());
 		DocumentsAndSignatures();
 
 		SyncButtonScript sync = Engine.Live<SyncButtonScript>().Single();
-		Assert.True(Player.WaitUntil(() => StoredVoucher(4927810) == null && sync.warningAnimator.GetBool("show"), 90));
+		Assert.True(Player.WaitUntil(() => StoredVoucher(4927810) == null, 60));
+		// 4927810's sent items reset the retries; 4927811 is skipped at the last of them (the full backoff takes two minutes).
+		Player.Run("set Daemon.retry 4");
+		Assert.True(Player.WaitUntil(() => sync.warningAnimator.GetBool("show"), 60));
 		Assert.Equal(new[] {
 			"CHECK_DOC documents (offline item 0, last False): Driving licence: photo of 5410 bytes",
 			"CHECK_DOC documents (offline item 1, last False): Driving licence counterpart: photo of 5410 bytes, counterpart TRUE",
