@@ -231,6 +231,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 				strDocCode = string.Empty;
 				dealerSign = string.Empty;
 				clientSign = string.Empty;
+				gpsCoordinate = null;
 				voucherID = ServicesManager.instance.evviviaMobileVoucher.IdVoucher.Value;
 				
 				// In debug the coordinate is preset, but a live GPS reading below still overrides
@@ -328,6 +329,8 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 			//pannello conferma
 			if (dealerLineRenderer.existsLine()) {
 				// The result comes back through ScreenShotCallback.
+				dealerSign = string.Empty;
+				clientSign = string.Empty;
 				dealerLineRenderer.TakeScreenShot ();
 			} else {
 

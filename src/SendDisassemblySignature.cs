@@ -28,6 +28,11 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 	
 	}
 
+	void OnDestroy()
+	{
+		ServicesManager.instance.RemoveEventListener(this);
+	}
+
 	#region IEventListener implementation
 	public void DoEvent (ServicesManager.ServiceEventType serviceEventType, object obj)
 	{
@@ -43,6 +48,7 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 			}
 			else
 			{
+				disassemblySignaturePanel.topBar.ProceedButton.interactable = true;
 				disassemblySignaturePanel.alertDialog.message.text = retObj.StatusDescription;
 				disassemblySignaturePanel.alertDialog.ShowAlert();
 			}
@@ -50,6 +56,7 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 		else if (serviceEventType == ServicesManager.ServiceEventType.WWWError)
 		{
 			disassemblySignaturePanel.topBar.LoadingScript.ShowIndicator(false);
+			disassemblySignaturePanel.topBar.ProceedButton.interactable = true;
 			
 			disassemblySignaturePanel.yesNoDialog.message.text = LanguageLoader.instance.GetWordByPageField(
 				"common", 

@@ -135,7 +135,7 @@ public class UILineRenderer : MaskableGraphic
 				tmpVertex = new List<Vector2>();				
 				containerVectorList.Add(tmpVertex);
 
-				UpdateSignatureVertex();
+				SetVerticesDirty();
 			}
 			if (mouseDown) {				
 				tmpVertex.Add(localPos);
@@ -143,10 +143,13 @@ public class UILineRenderer : MaskableGraphic
 			}		
 		}
 		else {
-			if (mouseDown) {
+			if (mouseDown && tmpVertex.Count > 0) {
 				tmpVertex = new List<Vector2>();				
 				containerVectorList.Add(tmpVertex);
-				UpdateSignatureVertex();
+				SetVerticesDirty();
+			}
+			if (Input.GetMouseButtonUp(0)) {
+				mouseDown = false;
 			}
 		}
 	}

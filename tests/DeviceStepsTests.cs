@@ -208,6 +208,16 @@ public class DeviceStepsTests : IDisposable {
 
 		Assert.Equal(Word("pageSignature", "signature_dealer_mandatory"), Refused());
 		Do("drag 100 350 400 450", "set DisassembySignaturePanel.toggleUnwilling true");
+		// A send that finds no server, then one that the restarted server refuses: Proceed is free again after each.
+		TestApp.StopServer();
+		Proceed();
+		Assert.True(Player.WaitUntil(() => Show("YesNoDialog.message") == Word("common", "goto_offline")));
+		Do("call YesNoDialog.NoClick");
+		TestApp.StartServer();
+		Proceed();
+		Assert.Equal("Set the maintenance of voucher " + DISASSEMBLY + " first", Alert());
+		Assert.Equal("True", Show("ProceedScript.button.interactable"));
+		Do("call SendDisassembly.DoMaintenanceRequest", "wait 0.5");
 		Proceed();
 		Assert.Equal(Word("common", "voucher_online_end"), Alert());
 		string pdf = Path.Combine(Application.persistentDataPath, "summary.pdf");
@@ -278,6 +288,23 @@ public class DeviceStepsTests : IDisposable {
 		Assert.Equal(Word("cif", "send_success"), Alert());
 		string second = printed.ToString().Split('\n').Single(l => l.Contains(" CIF failure: Vehicle modified"));
 		Assert.DoesNotContain("note", second);
+
+		// A no-show whose first send finds no server goes again, signed by the installer alone.
+		Do("wait 1.2");
+		Search(WITH_CIF);
+		Assert.True(Player.WaitUntil(() => Engine.Live<CifSceneScript>().First().panels[0].activeInHierarchy));
+		Do("set CifNoShowTimer.timesecond 1", "set PanelToggleGroupScript.toggleNoShow true", "wait 1.5", "call TakePhoto.PromptTakePhoto", "wait 0.2");
+		Proceed();
+		Do("drag 100 120 400 150");
+		TestApp.StopServer();
+		Proceed();
+		Assert.True(Player.WaitUntil(() => Show("YesNoDialog.message") == Word("common", "goto_offline")));
+		Do("call YesNoDialog.NoClick");
+		TestApp.StartServer();
+		Proceed();
+		Assert.Equal(Word("cif", "send_success"), Alert());
+		string third = printed.ToString().Split('\n').Single(l => l.Contains(" CIF failure: Customer no-show"));
+		Assert.EndsWith(" bytes, customer did not sign", third.TrimEnd());
 	}
 
 	[Fact]

@@ -252,6 +252,7 @@ public class SearchAndCheckTests : IDisposable {
 		Player.Run("call ProceedScript.DoClick");
 		Assert.Equal(Word("pageSignature", "signature_dealer_mandatory"), Message);
 		Player.Run("drag 100 300 400 500");
+		Player.Run("drag 300 400 300 600");
 		Player.Run("drag 600 300 900 450");
 		Proceed();
 		Recorded("4927809 CHECK_SIGN signatures: installer photo of ");
@@ -260,6 +261,10 @@ public class SearchAndCheckTests : IDisposable {
 		PanelSwitch panels = UIUtil.GetMainPanelSwitch();
 		panels.BitmaskIndex = Array.IndexOf(panels.BitmaskList, "FINAL_REPORT");
 		panels.GotoCurrentPanel();
+		// The pads start empty, though a stroke on the installer's pad last ended outside it.
+		Player.Run("wait 0.2");
+		Player.Run("call ProceedScript.DoClick");
+		Assert.Equal("True", Player.Run("show TopBar.ProceedButton.interactable"));
 		Player.Run("drag 100 300 400 500");
 		Player.Run("set SignaturePanel.toggleUnwilling true");
 		Proceed();
