@@ -94,6 +94,16 @@ public class DeviceStepsTests : IDisposable {
 		Alert();
 	}
 
+	// Proceed finds no server and No keeps the step; the server comes back and Proceed sends again.
+	static void ProceedWithNoServerThenAgain() {
+		TestApp.StopServer();
+		Proceed();
+		Assert.True(Player.WaitUntil(() => Show("YesNoDialog.message") == Word("common", "goto_offline")));
+		Do("call YesNoDialog.NoClick");
+		TestApp.StartServer();
+		Proceed();
+	}
+
 	static int CardRows() {
 		return Engine.Live<CardRFRow>().Count(r => !Scenes.IsTemplate(r.gameObject));
 	}
@@ -219,12 +229,7 @@ public class DeviceStepsTests : IDisposable {
 		Assert.Equal(Word("pageSignature", "signature_dealer_mandatory"), Refused());
 		Do("drag 100 350 400 450", "set DisassembySignaturePanel.toggleUnwilling true");
 		// A send that finds no server, then one that the restarted server refuses: Proceed is free again after each.
-		TestApp.StopServer();
-		Proceed();
-		Assert.True(Player.WaitUntil(() => Show("YesNoDialog.message") == Word("common", "goto_offline")));
-		Do("call YesNoDialog.NoClick");
-		TestApp.StartServer();
-		Proceed();
+		ProceedWithNoServerThenAgain();
 		Assert.Equal("Set the maintenance of voucher " + DISASSEMBLY + " first", Alert());
 		Assert.Equal("True", Show("ProceedScript.button.interactable"));
 		Do("call SendDisassembly.DoMaintenanceRequest", "wait 0.5");
@@ -306,12 +311,7 @@ public class DeviceStepsTests : IDisposable {
 		Do("set CifNoShowTimer.timesecond 1", "set PanelToggleGroupScript.toggleNoShow true", "wait 1.5", "call TakePhoto.PromptTakePhoto", "wait 0.2");
 		Proceed();
 		Do("drag 100 120 400 150");
-		TestApp.StopServer();
-		Proceed();
-		Assert.True(Player.WaitUntil(() => Show("YesNoDialog.message") == Word("common", "goto_offline")));
-		Do("call YesNoDialog.NoClick");
-		TestApp.StartServer();
-		Proceed();
+		ProceedWithNoServerThenAgain();
 		Assert.Equal(Word("cif", "send_success"), Alert());
 		string third = printed.ToString().Split('\n').Single(l => l.Contains(" CIF failure: Customer no-show"));
 		Assert.EndsWith(" bytes, customer did not sign", third.TrimEnd());
