@@ -1059,8 +1059,6 @@ public class ServicesManager : MonoBehaviour {
 		form.AddField ("OBU", string.Empty);
 		
 		WWWUtil wwwUtil = new WWWUtil();
-        url = ServicesUtils.EnumToString(serverURL) + uriText;
-
         yield return wwwUtil.WaitWWWisDone("SendOBUAssociationCoroutine", url, form.data, headers);
 		WWW www = wwwUtil.www;
 		
