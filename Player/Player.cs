@@ -1,5 +1,5 @@
 // Stands in for the phone's Unity player: loads the first scene, runs the frames and turns typed lines into
-// the user's taps and typing (shared/DESIGN.md, "The start: Player/").
+// the user's taps and typing.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -1,4 +1,4 @@
-// Stand-in for the backend server: answers the app's endpoints (shared/PROTOCOL.md E1-E27) from seed.json,
+// Stand-in for the backend server: answers every endpoint that the app calls, from seed.json,
 // with <eMobile> replies made by serializing the app's own model classes. Reached through http_proxy.
 using System;
 using System.Collections.Generic;
@@ -553,7 +553,7 @@ public class BackendServer {
 	}
 	#endregion
 
-	// One request: the pad id of its Authorization header and its body in the three shapes of PROTOCOL.md 1.1.
+	// One request: the pad id of its Authorization header and its body in the three shapes the app sends.
 	class Request {
 		public readonly string pad, body;
 		public readonly IQueryCollection query;
@@ -575,13 +575,13 @@ public class BackendServer {
 			}
 		}
 
-		// A: url-encoded form
+		// A url-encoded form
 		public string Field(string name) {
 			form ??= QueryHelpers.ParseQuery(body);
 			return form.TryGetValue(name, out var value) ? value.ToString() : null;
 		}
 
-		// B: the raw parameter string in a multipart envelope, split on & and the first =, not decoded
+		// The raw parameter string in a multipart envelope, split on & and the first =, not decoded
 		public List<(string, string)> Parameters() {
 			if (parameters == null) {
 				string text = body.TrimStart('\r', '\n');
@@ -599,7 +599,7 @@ public class BackendServer {
 			return Parameters().Where(p => p.Item1 == name).Select(p => p.Item2).FirstOrDefault();
 		}
 
-		// C: {"params":{...}} in the form field json
+		// {"params":{...}} in the form field json
 		public string Json(string name) {
 			json ??= JsonDocument.Parse(Field("json") ?? throw new FormatException("the json field is missing")).RootElement.GetProperty("params");
 			if (!json.Value.TryGetProperty(name, out JsonElement value)) {
