@@ -266,7 +266,7 @@ public class ServicesManager : MonoBehaviour {
         	string xmlResponse = www.text.ToString();
 			// Deserializzo la risposta
 			this.evviviaMobileLogin = DeserializeXml(xmlResponse);
-			if (this.evviviaMobileLogin.TransactionStatus == 0) {
+			if (this.evviviaMobileLogin.TransactionStatus == TransactionStatusTypes.RESULT_OK) {
 				// Salvo il login andato a buon fine
 				PlayerPrefs.SetString (RESPONSE_XML_LOGIN_KEY, xmlResponse);
 				PlayerPrefs.Save();
@@ -275,9 +275,9 @@ public class ServicesManager : MonoBehaviour {
 				Debug.Log (www.text.ToString());
 			}
 
-			if (DEBUG_AUTOLOGIN && this.evviviaMobileLogin.TransactionStatus == 0) {
+			if (DEBUG_AUTOLOGIN && this.evviviaMobileLogin.TransactionStatus == TransactionStatusTypes.RESULT_OK) {
 				Debug.Log ("DEBUG_AUTOLOGIN: success!");
-			} else if (DEBUG_AUTOLOGIN && this.evviviaMobileLogin.TransactionStatus != 0) {
+			} else if (DEBUG_AUTOLOGIN && this.evviviaMobileLogin.TransactionStatus != TransactionStatusTypes.RESULT_OK) {
 				Debug.Log ("DEBUG_AUTOLOGIN: failed!");
 			}
 
@@ -411,8 +411,7 @@ public class ServicesManager : MonoBehaviour {
 	public IList<EVVIVIAVoucherDTO> SearchVoucherStored(string name, string surname, string plate, 
 	                                                 string voucherID, string vin) {
 		string username = PlayerPrefs.GetString (ServicesManager.USERNAME_KEY, string.Empty);
-        IList<EVVIVIAVoucherDTO> result = DBManager.instance.VoucherDAO.select(username, name, surname, plate, voucherID, vin, false);
-        return result;
+        return DBManager.instance.VoucherDAO.select(username, name, surname, plate, voucherID, vin, false);
     }
 
 	public bool SaveVoucher(EVVIVIAVoucherDTO voucherDTO, out SQLStatementTypeEnum SQLStatementType) {
