@@ -10,13 +10,13 @@ public class VoucherInformation : MonoBehaviour,IAnimatorEventListener  {
 
     public void AnimatorChangeCallback(int index)
     {
-        EVVIVIAVoucher vehicle=ServicesManager.instance.evviviaMobileVoucher;
-        if (vehicle != null&&vehicle.IdVoucher!=null)
+        EVVIVIAVoucher voucher=ServicesManager.instance.evviviaMobileVoucher;
+        if (voucher != null&&voucher.IdVoucher!=null)
         {
-            lblName.text = vehicle.Name.Value;
-            lblSurname.text = vehicle.Surname.Value;
-            lblPlate.text = vehicle.Plate.Value;
-            lblIdVoucher.text = vehicle.IdVoucher.Value;
+            lblName.text = voucher.Name.Value;
+            lblSurname.text = voucher.Surname.Value;
+            lblPlate.text = voucher.Plate.Value;
+            lblIdVoucher.text = voucher.IdVoucher.Value;
         }
     }
 
