@@ -196,7 +196,7 @@ public class EasySQLiteManager : MonoBehaviour
 			IntPtr stmHandle = this.Prepare(query);
 			// A statement that does not return SQLITE_DONE (101) counts as a failure, so a SELECT
 			// that yields rows also returns false here.
-			if (EasySQLiteManager.sqlite3_step(stmHandle) != 101)
+			if (EasySQLiteManager.sqlite3_step(stmHandle) != EasySQLiteManager.SQLITE_DONE)
 			{
 				UnityEngine.Debug.LogWarning("Could not execute SQL statement._" + Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_errmsg(this.connection)) + ":" + query);
 				this.Finalize(stmHandle);
@@ -446,7 +446,7 @@ public class EasySQLiteManager : MonoBehaviour
 		{
 			IntPtr stmHandle = this.Prepare(query);
 			List<int> list = new List<int>();
-			while (EasySQLiteManager.sqlite3_step(stmHandle) == 100)
+			while (EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW)
 			{
 				int num = EasySQLiteManager.sqlite3_column_int(stmHandle, 0);
 				list.Add(num);
@@ -474,7 +474,7 @@ public class EasySQLiteManager : MonoBehaviour
 		{
 			IntPtr stmHandle = this.Prepare(query);
 			List<string> list = new List<string>();
-			while (EasySQLiteManager.sqlite3_step(stmHandle) == 100)
+			while (EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW)
 			{
 				string item = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, 0));
 				list.Add(item);
@@ -713,7 +713,7 @@ public class EasySQLiteManager : MonoBehaviour
 			}
 		}
 		IntPtr stmHandle = this.Prepare(text);
-		bool result = EasySQLiteManager.sqlite3_step(stmHandle) == 100;
+		bool result = EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW;
 		this.Finalize(stmHandle);
 		this.Close();
 		return result;
@@ -738,7 +738,7 @@ public class EasySQLiteManager : MonoBehaviour
 		else
 		{
 			IntPtr stmHandle = this.Prepare(query);
-			if (EasySQLiteManager.sqlite3_step(stmHandle) != 101)
+			if (EasySQLiteManager.sqlite3_step(stmHandle) != EasySQLiteManager.SQLITE_DONE)
 			{
 				UnityEngine.Debug.Log("queryerror:" + query);
 				UnityEngine.Debug.LogError("Could not execute SQL statement._" + Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_errmsg(this.connection)));
@@ -800,7 +800,7 @@ public class EasySQLiteManager : MonoBehaviour
 				string text2 = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_name(stmHandle, j));
 				array[j] = text2.ToLower();
 			}
-			while (EasySQLiteManager.sqlite3_step(stmHandle) == 100)
+			while (EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW)
 			{
 				T item = new T();
 				for (int k = 0; k < num; k++)
@@ -876,7 +876,7 @@ public class EasySQLiteManager : MonoBehaviour
 		IntPtr result;
 		// Passing -1 makes SQLite read the query up to its terminating NUL. On failure the handle
 		// is still returned, so callers go on to step it.
-		if (EasySQLiteManager.sqlite3_prepare_v2(this.connection, query, -1, out result, IntPtr.Zero) != 0)
+		if (EasySQLiteManager.sqlite3_prepare_v2(this.connection, query, -1, out result, IntPtr.Zero) != EasySQLiteManager.SQLITE_OK)
 		{
 			IntPtr ptr = EasySQLiteManager.sqlite3_errmsg(this.connection);
 			UnityEngine.Debug.LogError(Marshal.PtrToStringAnsi(ptr) + ":" + query);
@@ -886,7 +886,7 @@ public class EasySQLiteManager : MonoBehaviour
 
 	private void Finalize(IntPtr stmHandle)
 	{
-		if (EasySQLiteManager.sqlite3_finalize(stmHandle) != 0)
+		if (EasySQLiteManager.sqlite3_finalize(stmHandle) != EasySQLiteManager.SQLITE_OK)
 		{
 			UnityEngine.Debug.LogWarning("Could not finalize SQL statement.");
 		}
