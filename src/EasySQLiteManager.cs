@@ -448,8 +448,8 @@ public class EasySQLiteManager : MonoBehaviour
 			List<int> list = new List<int>();
 			while (EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW)
 			{
-				int num = EasySQLiteManager.sqlite3_column_int(stmHandle, 0);
-				list.Add(num);
+				int value = EasySQLiteManager.sqlite3_column_int(stmHandle, 0);
+				list.Add(value);
 			}
 			this.Finalize(stmHandle);
 			this.Close();
@@ -783,7 +783,7 @@ public class EasySQLiteManager : MonoBehaviour
 				if (args[a] is string) EasySQLiteManager.sqlite3_bind_text(stmHandle, a + 1, (string)args[a], -1, new IntPtr(-1));
 				else EasySQLiteManager.sqlite3_bind_int64(stmHandle, a + 1, Convert.ToInt64(args[a]));
 			}
-			int num = EasySQLiteManager.sqlite3_column_count(stmHandle);
+			int columnCount = EasySQLiteManager.sqlite3_column_count(stmHandle);
 			List<T> list = new List<T>();
 			FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			Dictionary<string, FieldInfo> dictionary = new Dictionary<string, FieldInfo>(StringComparer.InvariantCultureIgnoreCase);
@@ -794,22 +794,22 @@ public class EasySQLiteManager : MonoBehaviour
 				// Two properties whose names differ only in case make Add throw.
 				dictionary.Add(text, fields[i]);
 			}
-			string[] array = new string[num];
-			for (int j = 0; j < num; j++)
+			string[] columnNames = new string[columnCount];
+			for (int j = 0; j < columnCount; j++)
 			{
-				string text2 = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_name(stmHandle, j));
-				array[j] = text2.ToLower();
+				string columnName = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_name(stmHandle, j));
+				columnNames[j] = columnName.ToLower();
 			}
 			while (EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW)
 			{
 				T item = new T();
-				for (int k = 0; k < num; k++)
+				for (int k = 0; k < columnCount; k++)
 				{
-					if (!dictionary.ContainsKey(array[k]))
+					if (!dictionary.ContainsKey(columnNames[k]))
 					{
 						continue;
 					}
-					FieldInfo fieldInfo = dictionary[array[k]];
+					FieldInfo fieldInfo = dictionary[columnNames[k]];
 					TypeCode typeCode = Type.GetTypeCode(fieldInfo.FieldType);
 					switch (typeCode)
 					{
@@ -817,44 +817,44 @@ public class EasySQLiteManager : MonoBehaviour
 					case TypeCode.Int32:
 					{
 						int value = EasySQLiteManager.sqlite3_column_int(stmHandle, k);
-						dictionary[array[k]].SetValue(item, typeCode == TypeCode.Int16 ? (object)(short)value : value);
+						dictionary[columnNames[k]].SetValue(item, typeCode == TypeCode.Int16 ? (object)(short)value : value);
 						break;
 					}
 					case TypeCode.Int64:
 					{
 						// Int64 is read as text and parsed, keeping all 64 bits. A NULL value
 						// makes PtrToStringAnsi return null, which reads as 0, as for Int32.
-						long value2 = long.Parse(Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k)) ?? "0");
-						dictionary[array[k]].SetValue(item, value2);
+						long longValue = long.Parse(Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k)) ?? "0");
+						dictionary[columnNames[k]].SetValue(item, longValue);
 						break;
 					}
 					case TypeCode.String:
 					{
-						string value3 = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k));
-						dictionary[array[k]].SetValue(item, value3);
+						string stringValue = Marshal.PtrToStringAnsi(EasySQLiteManager.sqlite3_column_text(stmHandle, k));
+						dictionary[columnNames[k]].SetValue(item, stringValue);
 						break;
 					}
 					// Only the value 1 maps to true. Any other stored number reads as false.
 					case TypeCode.Boolean:
 						if (EasySQLiteManager.sqlite3_column_int(stmHandle, k) == 1)
 						{
-							dictionary[array[k]].SetValue(item, true);
+							dictionary[columnNames[k]].SetValue(item, true);
 						}
 						else
 						{
-							dictionary[array[k]].SetValue(item, false);
+							dictionary[columnNames[k]].SetValue(item, false);
 						}
 						break;
 					case TypeCode.Single:
 					{
-						float value4 = (float)EasySQLiteManager.sqlite3_column_double(stmHandle, k);
-						dictionary[array[k]].SetValue(item, value4);
+						float floatValue = (float)EasySQLiteManager.sqlite3_column_double(stmHandle, k);
+						dictionary[columnNames[k]].SetValue(item, floatValue);
 						break;
 					}
 					case TypeCode.Double:
 					{
-						double value5 = EasySQLiteManager.sqlite3_column_double(stmHandle, k);
-						dictionary[array[k]].SetValue(item, value5);
+						double doubleValue = EasySQLiteManager.sqlite3_column_double(stmHandle, k);
+						dictionary[columnNames[k]].SetValue(item, doubleValue);
 						break;
 					}
 					default:
