@@ -262,59 +262,59 @@ public class EasySQLiteManager : MonoBehaviour
 	public bool Insert<T>(T model)
 	{
 		FieldInfo[] fields = model.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		StringBuilder stringBuilder = new StringBuilder();
-		StringBuilder stringBuilder2 = new StringBuilder();
+		StringBuilder columnsSql = new StringBuilder();
+		StringBuilder valuesSql = new StringBuilder();
 		for (int i = 0; i < fields.Length; i++)
 		{
-			stringBuilder.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1));
-			stringBuilder.Append(",");
+			columnsSql.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1));
+			columnsSql.Append(",");
 			TypeCode typeCode = Type.GetTypeCode(fields[i].FieldType);
 			switch (typeCode)
 			{
 			case TypeCode.String:
 			{
-				stringBuilder2.Append("'");
+				valuesSql.Append("'");
 				string text = (string)fields[i].GetValue(model);
 				if (text != null)
 				{
-					stringBuilder2.Append(text.Replace("'", "''"));
+					valuesSql.Append(text.Replace("'", "''"));
 				}
 				else
 				{
-					stringBuilder2.Append(text);
+					valuesSql.Append(text);
 				}
-				stringBuilder2.Append("',");
+				valuesSql.Append("',");
 				break;
 			}
 			case TypeCode.Boolean:
 				if ((bool)fields[i].GetValue(model))
 				{
-					stringBuilder2.Append("1");
+					valuesSql.Append("1");
 				}
 				else
 				{
-					stringBuilder2.Append("0");
+					valuesSql.Append("0");
 				}
-				stringBuilder2.Append(",");
+				valuesSql.Append(",");
 				break;
 			default:
-				stringBuilder2.Append(Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture));
-				stringBuilder2.Append(",");
+				valuesSql.Append(Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture));
+				valuesSql.Append(",");
 				break;
 			}
 		}
 		// Drops the trailing comma. A model with no fields leaves Length at 0, and this call then
 		// throws.
-		stringBuilder = stringBuilder.Remove(stringBuilder.Length - 1, 1);
-		stringBuilder2 = stringBuilder2.Remove(stringBuilder2.Length - 1, 1);
+		columnsSql = columnsSql.Remove(columnsSql.Length - 1, 1);
+		valuesSql = valuesSql.Remove(valuesSql.Length - 1, 1);
 		string query = string.Concat(new string[]
 		{
 			"INSERT INTO ",
 			this.GetTableName<T>(model),
 			"(",
-			stringBuilder.ToString(),
+			columnsSql.ToString(),
 			") values (",
-			stringBuilder2.ToString(),
+			valuesSql.ToString(),
 			");"
 		});
 		return this.ExecuteNonQuery(query);
@@ -532,76 +532,74 @@ public class EasySQLiteManager : MonoBehaviour
 		if (list.Count != 0)
 		{
 			FieldInfo[] fields = list[0].GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			StringBuilder stringBuilder = new StringBuilder();
-			FieldInfo[] array = fields;
-			for (int i = 0; i < array.Length; i++)
+			StringBuilder columnsSql = new StringBuilder();
+			for (int i = 0; i < fields.Length; i++)
 			{
-				FieldInfo fieldInfo = array[i];
-				stringBuilder.Append(fieldInfo.Name.Substring(1, fieldInfo.Name.IndexOf(">") - 1));
-				stringBuilder.Append(",");
+				FieldInfo fieldInfo = fields[i];
+				columnsSql.Append(fieldInfo.Name.Substring(1, fieldInfo.Name.IndexOf(">") - 1));
+				columnsSql.Append(",");
 			}
-			stringBuilder = stringBuilder.Remove(stringBuilder.Length - 1, 1);
+			columnsSql = columnsSql.Remove(columnsSql.Length - 1, 1);
 			this.ExecuteWithoutClose("BEGIN;");
-			StringBuilder stringBuilder2 = new StringBuilder();
-			foreach (T current in list)
+			StringBuilder rowSql = new StringBuilder();
+			foreach (T model in list)
 			{
-				StringBuilder stringBuilder3 = new StringBuilder();
-				FieldInfo[] array2 = fields;
-				for (int j = 0; j < array2.Length; j++)
+				StringBuilder valuesSql = new StringBuilder();
+				for (int j = 0; j < fields.Length; j++)
 				{
-					FieldInfo fieldInfo2 = array2[j];
-					TypeCode typeCode = Type.GetTypeCode(fieldInfo2.FieldType);
+					FieldInfo fieldInfo = fields[j];
+					TypeCode typeCode = Type.GetTypeCode(fieldInfo.FieldType);
 					switch (typeCode)
 					{
 					case TypeCode.String:
 					{
-						stringBuilder3.Append("'");
-						string text = (string)fieldInfo2.GetValue(current);
+						valuesSql.Append("'");
+						string text = (string)fieldInfo.GetValue(model);
 						if (text != null)
 						{
-							stringBuilder3.Append(text.Replace("'", "''"));
+							valuesSql.Append(text.Replace("'", "''"));
 						}
 						else
 						{
-							stringBuilder3.Append(text);
+							valuesSql.Append(text);
 						}
-						stringBuilder3.Append("',");
+						valuesSql.Append("',");
 						break;
 					}
 					case TypeCode.Boolean:
-						if ((bool)fieldInfo2.GetValue(current))
+						if ((bool)fieldInfo.GetValue(model))
 						{
-							stringBuilder3.Append("1");
+							valuesSql.Append("1");
 						}
 						else
 						{
-							stringBuilder3.Append("0");
+							valuesSql.Append("0");
 						}
-						stringBuilder3.Append(",");
+						valuesSql.Append(",");
 						break;
 					default:
-						stringBuilder3.Append(Convert.ToString(fieldInfo2.GetValue(current), CultureInfo.InvariantCulture));
-						stringBuilder3.Append(",");
+						valuesSql.Append(Convert.ToString(fieldInfo.GetValue(model), CultureInfo.InvariantCulture));
+						valuesSql.Append(",");
 						break;
 					}
 				}
-				stringBuilder3 = stringBuilder3.Remove(stringBuilder3.Length - 1, 1);
-				stringBuilder2.Append("(");
-				stringBuilder2.Append(stringBuilder3.ToString());
-				stringBuilder2.Append("),");
+				valuesSql = valuesSql.Remove(valuesSql.Length - 1, 1);
+				rowSql.Append("(");
+				rowSql.Append(valuesSql.ToString());
+				rowSql.Append("),");
 				// Strips the comma that was just appended, leaving "(v1,v2)".
-				stringBuilder2 = stringBuilder2.Remove(stringBuilder2.Length - 1, 1);
+				rowSql = rowSql.Remove(rowSql.Length - 1, 1);
 				this.ExecuteWithoutClose(string.Concat(new string[]
 				{
 					"INSERT INTO ",
 					this.GetTableName<T>(list[0]),
 					"(",
-					stringBuilder.ToString(),
+					columnsSql.ToString(),
 					") values ",
-					stringBuilder2.ToString(),
+					rowSql.ToString(),
 					";"
 				}));
-				stringBuilder2 = new StringBuilder();
+				rowSql = new StringBuilder();
 			}
 			this.ExecuteNonQuery("COMMIT;");
 		}
