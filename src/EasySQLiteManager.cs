@@ -328,7 +328,7 @@ public class EasySQLiteManager : MonoBehaviour
 	public bool UpdateRecord<T>(T model)
 	{
 		FieldInfo[] fields = model.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		string text = string.Empty;
+		string whereClause = string.Empty;
 		StringBuilder stringBuilder = new StringBuilder();
 		for (int i = 0; i < fields.Length; i++)
 		{
@@ -342,7 +342,7 @@ public class EasySQLiteManager : MonoBehaviour
 				stringBuilder.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "',");
 				if (customAttribute != null)
 				{
-					text = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'";
+					whereClause = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'";
 				}
 				break;
 			case TypeCode.Boolean:
@@ -365,7 +365,7 @@ public class EasySQLiteManager : MonoBehaviour
 				}));
 				if (customAttribute != null)
 				{
-					text = string.Concat(new object[]
+					whereClause = string.Concat(new object[]
 					{
 						" where ",
 						fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1),
@@ -383,7 +383,7 @@ public class EasySQLiteManager : MonoBehaviour
 			this.GetTableName<T>(model),
 			" set ",
 			stringBuilder.ToString(),
-			text,
+			whereClause,
 			";"
 		});
 		return this.ExecuteNonQuery(query);
@@ -396,7 +396,7 @@ public class EasySQLiteManager : MonoBehaviour
 	public bool Delete<T>(T model)
 	{
 		FieldInfo[] fields = model.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		string text = string.Empty;
+		string whereClause = string.Empty;
 		for (int i = 0; i < fields.Length; i++)
 		{
 			EasySQLiteManager.PrimaryKey primaryKey = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(EasySQLiteManager.PrimaryKey)) as EasySQLiteManager.PrimaryKey;
@@ -404,15 +404,15 @@ public class EasySQLiteManager : MonoBehaviour
 			{
 				if (Type.GetTypeCode(fields[i].FieldType) == TypeCode.String)
 				{
-					text = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'";
+					whereClause = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'";
 				}
 				else
 				{
-					text = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+					whereClause = " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
 				}
 			}
 		}
-		string query = "DELETE FROM " + this.GetTableName<T>(model) + text;
+		string query = "DELETE FROM " + this.GetTableName<T>(model) + whereClause;
 		return this.ExecuteNonQuery(query);
 	}
 
@@ -493,9 +493,9 @@ public class EasySQLiteManager : MonoBehaviour
 	{
 		string sql = "PRAGMA table_info(" + this.GetTableName<T>() + ")";
 		List<EasySQLiteManager.Info> list = this.Select<EasySQLiteManager.Info>(sql);
-		foreach (EasySQLiteManager.Info current in list)
+		foreach (EasySQLiteManager.Info column in list)
 		{
-			if (current.name == columnName)
+			if (column.name == columnName)
 			{
 				return true;
 			}
@@ -651,20 +651,20 @@ public class EasySQLiteManager : MonoBehaviour
 	{
 		string text = "PRAGMA table_info(" + this.GetTableName<T>() + ")";
 		List<EasySQLiteManager.Info> list = this.Select<EasySQLiteManager.Info>(text);
-		foreach (EasySQLiteManager.Info current in list)
+		foreach (EasySQLiteManager.Info column in list)
 		{
 			UnityEngine.Debug.Log(string.Concat(new string[]
 			{
 				"info.name",
-				current.name,
+				column.name,
 				"type:",
-				current.type,
+				column.type,
 				",notnull",
-				current.notnull,
+				column.notnull,
 				",dflt_value",
-				current.dflt_value,
+				column.dflt_value,
 				",pk",
-				current.pk
+				column.pk
 			}));
 		}
 	}
@@ -1011,13 +1011,13 @@ public class EasySQLiteManager : MonoBehaviour
 		}
 		else
 		{
-			WWW wWW = new WWW(this.masterPath);
-			while (!wWW.isDone)
+			WWW www = new WWW(this.masterPath);
+			while (!www.isDone)
 			{
 			}
-			if (string.IsNullOrEmpty(wWW.error))
+			if (string.IsNullOrEmpty(www.error))
 			{
-				File.WriteAllBytes(this.dataBasePath, wWW.bytes);
+				File.WriteAllBytes(this.dataBasePath, www.bytes);
 				UnityEngine.Debug.LogError("DoneCopy");
 				result = true;
 			}
