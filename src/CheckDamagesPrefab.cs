@@ -68,23 +68,23 @@ public class CheckDamagesPrefab : MonoBehaviour, IPhotoCallback {
 
 			// Between 300 and 450 in x, and 370 and 380 in y, the previous pivot is kept. This
 			// band stops the popup from flipping back and forth near the centre.
-			if (x > 450) {
+			if (x > X_MAX) {
 				newPivotx = 1f;
 				anchorMinx = 1f;
 				anchorMaxx = 1f;
 				changed = true;
-			} else if (x < 300) {
+			} else if (x < X_MIN) {
 				newPivotx = 0f;
 				anchorMinx = 0f;
 				anchorMaxx = 0f;
 				changed = true;
 			}
-			if (y > 380) {
+			if (y > Y_MAX) {
 				newPivoty = 0f;
 				anchorMiny = 0f;
 				anchorMaxy = 0f;
 				changed = true;
-			} else if (y < 370) {
+			} else if (y < Y_MIN) {
 				newPivoty = 1f;
 				anchorMiny = 1f;
 				anchorMaxy = 1f;
