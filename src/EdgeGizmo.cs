@@ -28,29 +28,29 @@ public class EdgeGizmo : MonoBehaviour
 		{
 			Gizmos.color = Color.cyan;
 			Vector2[] points = this.edgeCollider2D.points;
-			Vector2 a = new Vector2(base.transform.position.x, base.transform.position.y);
+			Vector2 origin = new Vector2(base.transform.position.x, base.transform.position.y);
 			for (int i = 0; i < points.Length; i++)
 			{
-				float num = 1f;
-				float num2 = 1f;
+				float parentScaleX = 1f;
+				float parentScaleY = 1f;
 				if (base.transform.parent != null)
 				{
 					// Applies only the immediate parent's scale. Scale further up the hierarchy
 					// and the parent's rotation are ignored.
-					num = base.transform.parent.localScale.x;
-					num2 = base.transform.parent.localScale.y;
+					parentScaleX = base.transform.parent.localScale.x;
+					parentScaleY = base.transform.parent.localScale.y;
 				}
 				// Rotates first, then scales the already-rotated point on its world axes. This
 				// matches Unity only when the scale is uniform.
 				points[i] = this.RotatePointAroundPivot(points[i], Vector2.zero, base.transform.rotation);
-				points[i] = new Vector2(points[i].x * num * base.transform.localScale.x, points[i].y * num2 * base.transform.localScale.y);
+				points[i] = new Vector2(points[i].x * parentScaleX * base.transform.localScale.x, points[i].y * parentScaleY * base.transform.localScale.y);
 			}
 			for (int j = 0; j < points.Length; j++)
 			{
 				// Connects consecutive points only, so the chain is left open.
 				if (j + 1 < points.Length)
 				{
-					Gizmos.DrawLine(a + points[j], a + points[j + 1]);
+					Gizmos.DrawLine(origin + points[j], origin + points[j + 1]);
 				}
 			}
 		}
