@@ -24,8 +24,7 @@ public class BitmaskList
     /// </summary>
     private string[] GetBitmaskArray()
     {
-        string[] values = StringValue.Split(',');
-        return values;
+        return StringValue.Split(',');
     }
 
     #endregion
