@@ -30,15 +30,15 @@ public class SendChangeVehicle : MonoBehaviour, IServiceSend, IEventListener, IY
         topBar.ProceedButton.interactable = true;
         if (serviceEventType == ServicesManager.ServiceEventType.ChangeVehicleData)
         {
-            OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
+            OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
             // Status 0 and 7 both move to the next panel. Any other status shows its description.
-            if (EvviviaResult.TransactionStatus == 0 || EvviviaResult.TransactionStatus == 7)
+            if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING)
             {
                 UIUtil.GetMainPanelSwitch().GotoNextPanel();
             }
             else
             {
-                alertDialog.message.text = EvviviaResult.StatusDescription;
+                alertDialog.message.text = evviviaEMobile.StatusDescription;
                 alertDialog.ShowAlert();
             }
         }
@@ -92,8 +92,8 @@ public class SendChangeVehicle : MonoBehaviour, IServiceSend, IEventListener, IY
                 // Switches the current voucher to offline, stores it and the login, then returns
                 // without resending.
                 ServicesManager.instance.evviviaMobileVoucher.isOffline = true;
-                ServicesManager.SQLStatementTypeEnum paramThree;
-                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out paramThree);
+                ServicesManager.SQLStatementTypeEnum sqlStatementType;
+                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out sqlStatementType);
                 ServicesManager.instance.SaveLogin();
                 return;
 

@@ -51,7 +51,7 @@ public class SendVehicleCheckDamages: MonoBehaviour, IServiceSend, IEventListene
 		if (serviceEventType == ServicesManager.ServiceEventType.VehicleDamage) {
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
 			
-			if (evviviaEMobile.TransactionStatus == 0 || evviviaEMobile.TransactionStatus == 7) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
@@ -62,7 +62,7 @@ public class SendVehicleCheckDamages: MonoBehaviour, IServiceSend, IEventListene
 			ServicesManager.instance.RemoveEventListener (this);
 			ServicesManager.instance.AddEventListener (ServicesManager.ServiceEventType.VehicleDamage, this);
 			
-			if (evviviaEMobile.TransactionStatus == 0) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 				UIUtil.GetMainPanelSwitch ().GotoSearchVoucherPanel();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;

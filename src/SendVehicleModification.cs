@@ -38,7 +38,7 @@ public class SendVehicleModification : MonoBehaviour, IServiceSend, IEventListen
 		if (serviceEventType == ServicesManager.ServiceEventType.VehicleModifications) {
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
 
-			if (evviviaEMobile.TransactionStatus == 0 || evviviaEMobile.TransactionStatus == 7) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
@@ -49,7 +49,7 @@ public class SendVehicleModification : MonoBehaviour, IServiceSend, IEventListen
 			ServicesManager.instance.RemoveEventListener (this);
 			ServicesManager.instance.AddEventListener (ServicesManager.ServiceEventType.VehicleModifications, this);
 
-			if (evviviaEMobile.TransactionStatus == 0) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 				UIUtil.GetMainPanelSwitch().GotoSearchVoucherPanel();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
