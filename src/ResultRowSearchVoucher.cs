@@ -49,7 +49,7 @@ public class ResultRowSearchVoucher : MonoBehaviour {
 		if (EvviviaVoucher.IsDisassembly) {
 			// Disassembly vouchers with status 110 or 120 show their status description after
 			// navigation.
-			if (EvviviaVoucher.DisassemblyStatusCode == 120 || EvviviaVoucher.DisassemblyStatusCode == 110) {
+			if (EvviviaVoucher.DisassemblyStatusCode == SearchVoucher.DISASSEMBLY_NOT_AUTHORIZED || EvviviaVoucher.DisassemblyStatusCode == SearchVoucher.DISASSEMBLY_OTHER_INSTALLER) {
 				yesNoDialog.message.text = EvviviaVoucher.DisassemblyStatusDescription;
 				yesNoDialog.AddListener (gameObject);
 				yesNoDialog.ShowAlert (gameObject);
@@ -58,10 +58,10 @@ public class ResultRowSearchVoucher : MonoBehaviour {
 	}
 
 	public void DoClickSaveVoucher() {
-		ServicesManager.SQLStatementTypeEnum sQLStatementType;
-		if (ServicesManager.instance.SaveVoucher(global::EVVIVIAVoucher.ToEvviviaVoucherDTO (EvviviaVoucher), out sQLStatementType)) {
+		ServicesManager.SQLStatementTypeEnum sqlStatementType;
+		if (ServicesManager.instance.SaveVoucher(global::EVVIVIAVoucher.ToEvviviaVoucherDTO (EvviviaVoucher), out sqlStatementType)) {
 			this.btSaveVoucher.gameObject.SetActive(false);
-			switch (sQLStatementType) {
+			switch (sqlStatementType) {
 				// The message depends on whether the save inserted a new row or updated an
 				// existing one.
 				case ServicesManager.SQLStatementTypeEnum.INSERT:

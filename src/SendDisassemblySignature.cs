@@ -145,11 +145,11 @@ public class SendDisassemblySignature : MonoBehaviour, IServiceSend, IEventListe
 		int 	whyMissed 			= 0;
 		if (disassemblySignaturePanel.toggleUnavailable.isOn)
 		{
-			whyMissed 		= 1;
+			whyMissed 		= DisassemblySignatureHTTPRequestObject.UNAVAILABLE_TO_SIGN;
 		}
 		else if (disassemblySignaturePanel.toggleUnwilling.isOn)
 		{
-			whyMissed 		= 2;
+			whyMissed 		= DisassemblySignatureHTTPRequestObject.UNWILLING_TO_SIGN;
 		}
 		
 		ServicesManager.instance.RemoveEventListener(this);
