@@ -110,7 +110,7 @@ public class LanguageLoader : MonoBehaviour
             XmlNode languageNode = xml.SelectSingleNode("/language");
             for (int i = 0; i < languageNode.ChildNodes.Count; i++)
             {
-                Dictionary<string, string> t = new Dictionary<string, string>();
+                Dictionary<string, string> pageWords = new Dictionary<string, string>();
                 string page = languageNode.ChildNodes[i].Name;
                 for (int j = 0; j < languageNode.ChildNodes[i].ChildNodes.Count; j++)
                 {
@@ -119,10 +119,10 @@ public class LanguageLoader : MonoBehaviour
 
                     if (!field.Equals("#comment"))
                     {
-                        t.Add(field, word);
+                        pageWords.Add(field, word);
                     }
                 }
-                dicts.Add(page, t);
+                dicts.Add(page, pageWords);
             }
         }
     }

@@ -44,19 +44,19 @@ public class SyncButtonScript : MonoBehaviour
 			string vouchersSkipped;
 			long remainingItems = daemon.GetRemainingItems(out remainingVouchers, out vouchersSkipped);
 
-			// message1 is a format string whose {0} receives remainingItems.
-			string message1 = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "remaining_items");
-			string message2 = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "remaining_vouchers");
-			string message3 = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "warning_vouchers");
+			// remainingItemsFormat is a format string whose {0} receives remainingItems.
+			string remainingItemsFormat = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "remaining_items");
+			string remainingVouchersLabel = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "remaining_vouchers");
+			string skippedVouchersLabel = LanguageLoader.instance.GetWordByPageField("offlineDaemon", "warning_vouchers");
 
-			popOverText.text = string.Format(message1, remainingItems);
+			popOverText.text = string.Format(remainingItemsFormat, remainingItems);
 
 			if (remainingVouchers != null && !remainingVouchers.Equals(string.Empty)) {
-				popOverText.text = string.Format("{0}\n\n{1}\n<b>{2}</b>", popOverText.text, message2, remainingVouchers);
+				popOverText.text = string.Format("{0}\n\n{1}\n<b>{2}</b>", popOverText.text, remainingVouchersLabel, remainingVouchers);
 			}
 
 			if (vouchersSkipped != null && !vouchersSkipped.Equals(string.Empty)) {
-				popOverText.text = string.Format("{0}\n{1}\n<b>{2}</b>", popOverText.text, message3, vouchersSkipped);
+				popOverText.text = string.Format("{0}\n{1}\n<b>{2}</b>", popOverText.text, skippedVouchersLabel, vouchersSkipped);
 			}
 
 			// Opening the popover hides the skip warning.
