@@ -693,7 +693,7 @@ using System.Xml.Serialization;
             // IdVoucher defaults to "0" when the element is absent. Text that is not a valid long
             // makes long.Parse throw FormatException, and so does a present element with no text,
             // because its Value is null.
-            EVVIVIAVoucherDTO evviviaVoucherDTO = new EVVIVIAVoucherDTO
+            return new EVVIVIAVoucherDTO
             {
                 Acc = EvviviaFieldValue(evviviaVoucher.Acc),
                 Bb = EvviviaFieldValue(evviviaVoucher.Bb),
@@ -720,8 +720,6 @@ using System.Xml.Serialization;
                 VehicleModel = EvviviaFieldValue(evviviaVoucher.VehicleModel),
                 Vin = EvviviaFieldValue(evviviaVoucher.Vin)
             };
-
-            return evviviaVoucherDTO;
         }
 
         static string EvviviaFieldValue(Field field)

@@ -9,8 +9,7 @@ public class UIUtil {
     }
 
     public static PanelSwitch GetMainPanelSwitch() {
-        GameObject gameObject = UIUtil.GetMainPanel();
-        return gameObject.GetComponent<PanelSwitch>();
+        return UIUtil.GetMainPanel().GetComponent<PanelSwitch>();
 
     }
 
