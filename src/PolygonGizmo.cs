@@ -22,10 +22,10 @@ public class PolygonGizmo : MonoBehaviour {
 		PolygonCollider2D collider = GetComponent<PolygonCollider2D>();
 		if (collider != null) {
 			Gizmos.color = Color.red;
-			Vector2[] v = collider.points;
+			Vector2[] points = collider.points;
 			Vector2 position = new Vector2(transform.position.x, transform.position.y);
 
-			for (int i = 0; i < v.Length; i++) {
+			for (int i = 0; i < points.Length; i++) {
 
 				float scaleX = 1;
 				float scaleY = 1;
@@ -36,20 +36,20 @@ public class PolygonGizmo : MonoBehaviour {
 				}
 			
 				// Scaling comes before rotation, so scale is applied along the local axes.
-				v[i] = new Vector2(v[i].x * scaleX * transform.localScale.x, v[i].y * scaleY * transform.localScale.y);
+				points[i] = new Vector2(points[i].x * scaleX * transform.localScale.x, points[i].y * scaleY * transform.localScale.y);
 
-				v[i] = RotatePointAroundPivot(v[i], Vector3.zero, transform.rotation);
+				points[i] = RotatePointAroundPivot(points[i], Vector3.zero, transform.rotation);
 			}
 
 			//draw last line
-			Gizmos.DrawLine (position + v[v.Length-1], position + v[0]);
+			Gizmos.DrawLine (position + points[points.Length-1], position + points[0]);
 			
 			//draw other lines
-			for(int i=0; i<v.Length; i++) {
+			for(int i=0; i<points.Length; i++) {
 				// Keeps i+1 in range; the closing edge from the last point to the first is drawn
 				// separately above.
-				if(i+1<v.Length) {
-					Gizmos.DrawLine(position + v[i] , position +  v[i+1]);
+				if(i+1<points.Length) {
+					Gizmos.DrawLine(position + points[i] , position +  points[i+1]);
 				}
 			}
 		}
