@@ -35,18 +35,18 @@ public class SurveryPanel : MonoBehaviour, IAnimatorEventListener
 		ServicesManager.instance.ServicesUtils.GetEVVIVIASurvery (out question);
 		
 		for (int i = 0; i <  question.Length; i++) { 
-			GameObject surwwery = Instantiate (prefabResultRowSurvery) as GameObject;
-			surwwery.transform.SetParent (ContentPanelSurvery.transform);
-			surwwery.transform.localScale = new Vector3(1, 1, 1);
+			GameObject row = Instantiate (prefabResultRowSurvery) as GameObject;
+			row.transform.SetParent (ContentPanelSurvery.transform);
+			row.transform.localScale = new Vector3(1, 1, 1);
 			
-			LabelRefSurvery rowSurvery = surwwery.GetComponent<LabelRefSurvery>();
+			LabelRefSurvery rowSurvery = row.GetComponent<LabelRefSurvery>();
 			rowSurvery.labelSurveryQuestion.text=question[i].Question.ToString();
 			rowSurvery.idQuestion=question[i].Id.ToString();
 			// Each answer starts ticked and is sent as "1" unless the user changes it.
 			rowSurvery.toggleAnswer.isOn = true;
 
 			rowsSurvery.Add(rowSurvery);
-			rows.Add(surwwery);
+			rows.Add(row);
 			
 		}		
 	}
