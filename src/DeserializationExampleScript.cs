@@ -24,8 +24,6 @@ public class DeserializationExampleScript : MonoBehaviour {
 		XmlSerializer serializer = new XmlSerializer(typeof(OCTOEMobile));
 		StringReader stringReader = new StringReader(xml);
 		
-		OCTOEMobile eMobile = (OCTOEMobile) serializer.Deserialize(stringReader);
-		
-		return eMobile;
+		return (OCTOEMobile) serializer.Deserialize(stringReader);
 	}
 }
