@@ -98,10 +98,10 @@ public class VehicleCheckDamagesPanel : MonoBehaviour
         vdp.transform.SetParent(boxAutoPanel);
         // Keeps the panel's z and takes x and y from the touch position, so the popup appears
         // where the user tapped.
-        Vector3 temp = this.transform.position;
-        temp.x = Input.mousePosition.x;
-        temp.y = Input.mousePosition.y;
-        vdp.transform.position = temp;
+        Vector3 popupPosition = this.transform.position;
+        popupPosition.x = Input.mousePosition.x;
+        popupPosition.y = Input.mousePosition.y;
+        vdp.transform.position = popupPosition;
 
         // Reparenting under a scaled canvas can change the local scale, so it is reset to 1.
         vdp.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -121,12 +121,12 @@ public class VehicleCheckDamagesPanel : MonoBehaviour
 
         ServicesManager.instance.ServicesUtils.GetEVVIVIAAutoDamages(out evviviaVehicleDamageValues);
 
-        Transform VehicleDamages = vehicleDamagePopup.DamageListPanel.GetComponent<ScrollRect>().content.transform;
+        Transform damageListContent = vehicleDamagePopup.DamageListPanel.GetComponent<ScrollRect>().content.transform;
         for (int i = 0; i < evviviaVehicleDamageValues.Length; i++)
         {
 
             GameObject go = Instantiate(vehicleDamagePopup.prefabResultRowVehicleDamage) as GameObject;
-            go.transform.SetParent(VehicleDamages.transform);
+            go.transform.SetParent(damageListContent.transform);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
             // The toggle group is looked up after reparenting, so the row must already sit under
             // the list; that makes the damage types mutually exclusive.
@@ -145,13 +145,13 @@ public class VehicleCheckDamagesPanel : MonoBehaviour
 
         ServicesManager.instance.ServicesUtils.GetEVVIVIADamageSevereties(out evviviaSeverityValues);
 
-        Transform DamageSeverities = vehicleDamagePopup.SeverityListPanel.GetComponent<ScrollRect>().content.transform;
+        Transform severityListContent = vehicleDamagePopup.SeverityListPanel.GetComponent<ScrollRect>().content.transform;
 
         // The tag on each row is what setSeverity copies into TargetDamageInformation.severity, so
         // it must stay "Low", "Medium" or "High"; Low starts selected.
-        CreateSeverityRow("Low", vehicleDamagePopup.prefabResultRowVehicleSeverities, DamageSeverities, Color.green, evviviaSeverityValues.SeverityLow.Value, true);
-        CreateSeverityRow("Medium", vehicleDamagePopup.prefabResultRowVehicleSeverities, DamageSeverities, Color.yellow, evviviaSeverityValues.SeverityMedium.Value, false);
-        CreateSeverityRow("High", vehicleDamagePopup.prefabResultRowVehicleSeverities, DamageSeverities, Color.red, evviviaSeverityValues.SeverityHigh.Value, false);
+        CreateSeverityRow("Low", vehicleDamagePopup.prefabResultRowVehicleSeverities, severityListContent, Color.green, evviviaSeverityValues.SeverityLow.Value, true);
+        CreateSeverityRow("Medium", vehicleDamagePopup.prefabResultRowVehicleSeverities, severityListContent, Color.yellow, evviviaSeverityValues.SeverityMedium.Value, false);
+        CreateSeverityRow("High", vehicleDamagePopup.prefabResultRowVehicleSeverities, severityListContent, Color.red, evviviaSeverityValues.SeverityHigh.Value, false);
 
 
         PopupListReindex();
@@ -159,18 +159,18 @@ public class VehicleCheckDamagesPanel : MonoBehaviour
 
     private void CreateSeverityRow(string tag, GameObject prefabResultRowVehicleSeverities, Transform parent, Color color, string text, bool isOn)
     {
-        GameObject lowGo = Instantiate(prefabResultRowVehicleSeverities) as GameObject;
-        lowGo.transform.SetParent(parent);
-        lowGo.transform.localScale = new Vector3(1f, 1f, 1f);
-        lowGo.GetComponent<Toggle>().group = lowGo.GetComponentInParent<ToggleGroup>();
+        GameObject row = Instantiate(prefabResultRowVehicleSeverities) as GameObject;
+        row.transform.SetParent(parent);
+        row.transform.localScale = new Vector3(1f, 1f, 1f);
+        row.GetComponent<Toggle>().group = row.GetComponentInParent<ToggleGroup>();
         // The tag must also be defined in the project's tag manager, otherwise assigning it
         // throws.
-        lowGo.tag = tag;
-        LabelRefVehicleDamage labelRefLow = lowGo.GetComponent<LabelRefVehicleDamage>();
-        labelRefLow.labelNameDamage.text = text;
-        lowGo.GetComponent<Image>().color = color;
-        lowGo.GetComponent<Toggle>().graphic.color = color;
-        lowGo.GetComponent<Toggle>().isOn = isOn;
+        row.tag = tag;
+        LabelRefVehicleDamage labelRef = row.GetComponent<LabelRefVehicleDamage>();
+        labelRef.labelNameDamage.text = text;
+        row.GetComponent<Image>().color = color;
+        row.GetComponent<Toggle>().graphic.color = color;
+        row.GetComponent<Toggle>().isOn = isOn;
     }
 
     public void PopupListReindex()
