@@ -53,7 +53,7 @@ public class CardRFPanel : MonoBehaviour, IAnimatorEventListener, IEventListener
 	public GameObject cardRFPanelOffline;
 	public Transform cardRFContentPanel;
 	private List<CardRFRow> cardRFRows;
-	private List<GameObject> cardRFRowPrefabs;
+	private List<GameObject> cardRFRowGameObjects;
 
 	[HideInInspector]
 	public CardRFRow cardRFRowToRemove;
@@ -67,7 +67,7 @@ public class CardRFPanel : MonoBehaviour, IAnimatorEventListener, IEventListener
 	void Start () {
 		ServicesManager.instance.ServicesUtils.gameObjectsEnabler.addGameObjectIfNotExits (CARDRF_PANEL_ANIMATOR_INDEX, gameObject);
 		cardRFRows = new List<CardRFRow> ();
-		cardRFRowPrefabs = new List<GameObject> ();
+		cardRFRowGameObjects = new List<GameObject> ();
 	}
 
 	void OnDestroy() {
@@ -125,7 +125,7 @@ public class CardRFPanel : MonoBehaviour, IAnimatorEventListener, IEventListener
 		topBar.LoadingScript.ShowIndicator (false);
 		if (serviceEventType == ServicesManager.ServiceEventType.CardRFPollLearning) {
 			OCTOEMobile data = (OCTOEMobile)obj;
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				FillVoucherInformations (data);
 			}
 		}
@@ -165,29 +165,29 @@ public class CardRFPanel : MonoBehaviour, IAnimatorEventListener, IEventListener
 			}
 		}
 		if (!isPresent) {
-			GameObject cardRFPrefab = (GameObject)Instantiate (this.cardRFPrefab);
-			cardRFPrefab.transform.SetParent (cardRFContentPanel);
+			GameObject cardRFRowGameObject = (GameObject)Instantiate (this.cardRFPrefab);
+			cardRFRowGameObject.transform.SetParent (cardRFContentPanel);
 			// Forces unit scale after reparenting under the layout, so the row does not inherit a
 			// different scale.
-			cardRFPrefab.transform.localScale = new Vector3 (1f, 1f, 1f);
-			CardRFRow cardRFRow = cardRFPrefab.GetComponent<CardRFRow> ();
+			cardRFRowGameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
+			CardRFRow cardRFRow = cardRFRowGameObject.GetComponent<CardRFRow> ();
 			cardRFRow.lblCardRF.text = cardRF;
 			// The row sends DoRemoveCard to this object by message, so the receiver must sit on
 			// the same GameObject.
 			cardRFRow.cardRFPanel = gameObject;
 			cardRFRow.yesNoDialog = yesNoDialog;
 			cardRFRow.btRemove.interactable = isLearning;
-			cardRFRowPrefabs.Add (cardRFPrefab);
+			cardRFRowGameObjects.Add (cardRFRowGameObject);
 			cardRFRows.Add (cardRFRow);
 		}
 	}
 
 	public void CleanAllCards () {
-		foreach (GameObject prefab in cardRFRowPrefabs) {
-			Destroy (prefab);
+		foreach (GameObject cardRFRowGameObject in cardRFRowGameObjects) {
+			Destroy (cardRFRowGameObject);
 		}
 		cardRFRows.Clear ();
-		cardRFRowPrefabs.Clear ();
+		cardRFRowGameObjects.Clear ();
 	}
 
 	/// <summary>
@@ -197,8 +197,8 @@ public class CardRFPanel : MonoBehaviour, IAnimatorEventListener, IEventListener
 		if (cardRFRows.Contains (cardRFRow)) {
 			cardRFRows.Remove (cardRFRow);
 		}
-		if (cardRFRowPrefabs.Contains (cardRFRowGameObject)) {
-			cardRFRowPrefabs.Remove (cardRFRowGameObject);
+		if (cardRFRowGameObjects.Contains (cardRFRowGameObject)) {
+			cardRFRowGameObjects.Remove (cardRFRowGameObject);
 		}
 		Destroy (cardRFRowGameObject);
 	}
