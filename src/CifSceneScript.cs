@@ -147,7 +147,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 		TogglePanels (false);
 
 		switch (index) {
-		case 0:
+		case ANIMATOR_INDEX:
 			topBar.ProceedButton.interactable = false;
 			break;
 		}
@@ -175,7 +175,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 			// The payload for CIFFailure must be an OCTOEMobile; a status of 0 means success.
 			OCTOEMobile eMobile = (OCTOEMobile)obj;
 
-			if (eMobile.TransactionStatus == 0) {
+			if (eMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 				panelSwitch.GotoSearchVoucherPanel();
 
 				alertDialog.message.text = LanguageLoader.instance.GetWordByPageField("cif", "send_success");	
@@ -495,9 +495,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 		intType = 0;
 		intImageType = 0;
 		
-		IEnumerable<Toggle> ienumerable = checkSelectPanel.ActiveToggles ();
-		
-		foreach (Toggle toggle in ienumerable) {
+		foreach (Toggle toggle in checkSelectPanel.ActiveToggles ()) {
 			
 			if (toggle.isOn) {
 				
@@ -523,9 +521,7 @@ public class CifSceneScript : MonoBehaviour, IAnimatorEventListener, IServiceSen
 	public void SetDocumentImageType(out int intImageType) {
 		intImageType = 0;
 		
-		IEnumerable<Toggle> ienumerable = documentProviderToggleGroup.ActiveToggles ();
-		
-		foreach (Toggle toggle in ienumerable) {
+		foreach (Toggle toggle in documentProviderToggleGroup.ActiveToggles ()) {
 			
 			if (toggle.isOn) { //use documentProviderToggleGroup to define the imageType
 				
