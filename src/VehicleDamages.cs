@@ -36,7 +36,7 @@ public class VehicleDamages : MonoBehaviour, IEventListener
         if (serviceEventType == ServicesManager.ServiceEventType.Login)
         {
 			OCTOEMobile evviviaMobile = (OCTOEMobile)obj;
-			if(evviviaMobile.TransactionStatus == 0){
+			if(evviviaMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK){
 				EVVIVIADamage[] evviviaVehicleDamageValues;
 
 			ServicesManager.instance.ServicesUtils.GetEVVIVIAAutoDamages(out evviviaVehicleDamageValues);
@@ -83,8 +83,8 @@ public class VehicleDamages : MonoBehaviour, IEventListener
         ResultRow = Instantiate(prefabResultRowVehicleSeverities) as GameObject;
         ResultRow.transform.SetParent(ContentPanelDamageSeverities.transform);
         ResultRow.transform.localScale = new Vector3(1f, 1f, 1f);
-        LabelRefVehicleDamage labelRefHigh = ResultRow.GetComponent<LabelRefVehicleDamage>();
-        labelRefHigh.labelNameDamage.text = severity.Value;
+        LabelRefVehicleDamage labelRef = ResultRow.GetComponent<LabelRefVehicleDamage>();
+        labelRef.labelNameDamage.text = severity.Value;
         ResultRow.GetComponent<Image>().color = color;
     }
 
