@@ -29,7 +29,7 @@ public class SearchVoucherToDisassembly : MonoBehaviour, IEventListener {
 		if (serviceEventType == ServicesManager.ServiceEventType.ForceDisassembly) {
 			OCTOEMobile data = (OCTOEMobile)obj;
 			// Only status 0 counts as success here, unlike the card screens that also accept 7.
-			if (data.TransactionStatus == 0) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 				// The search runs before CloseForm because CloseForm clears the voucher ID it
 				// reads.
 				DoSearchToDisassembly ();
@@ -51,9 +51,9 @@ public class SearchVoucherToDisassembly : MonoBehaviour, IEventListener {
 			ServicesManager.instance.AddEventListener (ServicesManager.ServiceEventType.ForceDisassembly, this);
 			// The status sent is 1 for search code 120, 0 for 110, and -1 for anything else.
 			int status = -1;
-			if (transactionStatusCode == 120) {
+			if (transactionStatusCode == SearchVoucher.DISASSEMBLY_NOT_AUTHORIZED) {
 				status = 1;
-			} else if (transactionStatusCode == 110) {
+			} else if (transactionStatusCode == SearchVoucher.DISASSEMBLY_OTHER_INSTALLER) {
 				status = 0;
 			}
 			canvasGroup.interactable = false;

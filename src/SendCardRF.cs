@@ -36,7 +36,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			OCTOEMobile data = (OCTOEMobile)obj;
 			// As in the panel, status 0 and 7 both count as success. Any other status shows the
 			// server description.
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
 				// Caching the new card data makes the next EnableLearningButtons reflect the
 				// learning state the server returned.
@@ -48,7 +48,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			}
 		} else if (serviceEventType == ServicesManager.ServiceEventType.CardRFStopLearning) {
 			OCTOEMobile data = (OCTOEMobile)obj;
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
 			} else {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
@@ -60,7 +60,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			OCTOEMobile data = (OCTOEMobile)obj;
 			// The row's button is re-enabled whatever the result.
 			cardRFPanel.cardRFRowToRemove.btRemove.interactable = true;
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
 				cardRFPanel.CleanCard (cardRFPanel.cardRFRowToRemove, cardRFPanel.cardRFRowGameObjectToRemove);
 			} else {
@@ -70,7 +70,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			}
 		} else if (serviceEventType == ServicesManager.ServiceEventType.CardRFRemoveAllTrasponder) {
 			OCTOEMobile data = (OCTOEMobile)obj;
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
 			} else {
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);
@@ -79,7 +79,7 @@ public class SendCardRF : MonoBehaviour, IServiceSend, IEventListener, IYesNoDia
 			}
 		} else if (serviceEventType == ServicesManager.ServiceEventType.CardRFStatus) {
 			OCTOEMobile data = (OCTOEMobile)obj;
-			if (data.TransactionStatus == 0 || data.TransactionStatus == 7) {
+			if (data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || data.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				cardRFXml = data.EVVIVIABody.EVVIVIADealerCardRF;
 				cardRFPanel.FillVoucherInformations (data);
 				cardRFPanel.topBar.LoadingScript.ShowIndicator (false);

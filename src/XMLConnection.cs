@@ -73,7 +73,7 @@ public class XMLConnection : MonoBehaviour
         XmlSerializer serializer = new XmlSerializer(typeof(OCTOEMobile));
         StringReader reader = new StringReader(xml);
         user = (OCTOEMobile)serializer.Deserialize(reader);
-        if (user.TransactionStatus == 0)
+        if (user.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK)
         {
             // login succesfull
             Debug.Log("LastAckTimestamp: " + user.LastAckTimestamp);
