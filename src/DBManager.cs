@@ -82,13 +82,13 @@ public class DBManager : MonoBehaviour
     {
         upgradeError = false;
 
-        string appVersion = "2.1.5";
+        string appVersion = SystemInfoSetter.APP_VERSION;
         var dbmd = DatabaseMetadataDAO.select();
-        string newAppVersion = dbmd.version;
+        string dbVersion = dbmd.version;
 
-        if (!appVersion.Equals(newAppVersion))
+        if (!appVersion.Equals(dbVersion))
         {
-			string patchFilePath = string.Format(DB_PATCH_FILE_TEMPLATE, Application.streamingAssetsPath, newAppVersion, appVersion);
+			string patchFilePath = string.Format(DB_PATCH_FILE_TEMPLATE, Application.streamingAssetsPath, dbVersion, appVersion);
 
             WWW www = new WWW(patchFilePath);
             yield return www;
