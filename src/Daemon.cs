@@ -356,13 +356,13 @@ public class Daemon : MonoBehaviour, IEventListener
 	/// </summary>
 	private void PopulateInstallerQueue()
 	{
-		IList<EVVIVIAInstallerDTO> installer = DBManager.instance.InstallerDAO.selectAll();
+		IList<EVVIVIAInstallerDTO> installers = DBManager.instance.InstallerDAO.selectAll();
 		
-		foreach (EVVIVIAInstallerDTO inst in installer) {
+		foreach (EVVIVIAInstallerDTO inst in installers) {
 			
-			IList<EVVIVIAVoucherDTO> voucher = DBManager.instance.VoucherDAO.selectVoucherCompleted(inst.Username);
+			IList<EVVIVIAVoucherDTO> vouchers = DBManager.instance.VoucherDAO.selectVoucherCompleted(inst.Username);
 
-			installer2voucher.Add(inst, voucher);
+			installer2voucher.Add(inst, vouchers);
 			installerQueue.Enqueue(inst);
 		}
 	}
@@ -523,11 +523,11 @@ public class Daemon : MonoBehaviour, IEventListener
 		remainingVouchers = string.Empty;
 		vouchersSkipped = string.Empty;
 		
-		IList<EVVIVIAInstallerDTO> installer = DBManager.instance.InstallerDAO.selectAll();
-		foreach (EVVIVIAInstallerDTO inst in installer) {
+		IList<EVVIVIAInstallerDTO> installers = DBManager.instance.InstallerDAO.selectAll();
+		foreach (EVVIVIAInstallerDTO inst in installers) {
 			
-			IList<EVVIVIAVoucherDTO> voucher = DBManager.instance.VoucherDAO.selectVoucherCompleted(inst.Username);
-			foreach (EVVIVIAVoucherDTO v in voucher) {
+			IList<EVVIVIAVoucherDTO> vouchers = DBManager.instance.VoucherDAO.selectVoucherCompleted(inst.Username);
+			foreach (EVVIVIAVoucherDTO v in vouchers) {
 			
 				remainingItems += DBManager.instance.DocumentDAO.count(v.IdVoucher);
 				remainingItems += DBManager.instance.DamageDAO.count(v.IdVoucher);
