@@ -16,8 +16,8 @@ public class ProvaCoordinate : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		float width = (transform.localPosition.x * imgWidth)/boxAuto.rect.width;
-		float height = imgHeight - (transform.localPosition.y * imgHeight)/boxAuto.rect.height;
-		Debug.Log("X: " + width + " Y: " + height);
+		float imageX = (transform.localPosition.x * imgWidth)/boxAuto.rect.width;
+		float imageY = imgHeight - (transform.localPosition.y * imgHeight)/boxAuto.rect.height;
+		Debug.Log("X: " + imageX + " Y: " + imageY);
 	}
 }
