@@ -88,7 +88,7 @@ public class SearchVoucher : MonoBehaviour, IAnimatorEventListener, IEventListen
         if (serviceEventType == ServicesManager.ServiceEventType.SearchVoucher)
         {
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
-            if (EvviviaResult.TransactionStatus == 0)
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK)
             {
                 EVVIVIAVoucher[] vouchers = EvviviaResult.EVVIVIABody.EVVIVIAVoucher;
                 // A successful search with no vouchers shows no rows and no message.
