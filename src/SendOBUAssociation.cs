@@ -37,7 +37,7 @@ public class SendOBUAssociation : MonoBehaviour, AlertDialogCallback, IServiceSe
         if (serviceEventType == ServicesManager.ServiceEventType.OBUAssociation)
         {
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
-            if (EvviviaResult.TransactionStatus == 0)
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK)
             {
                 // Terminal values from the reply are copied onto the current voucher, and the next
                 // panel opens only after the alert is dismissed.
@@ -130,8 +130,8 @@ public class SendOBUAssociation : MonoBehaviour, AlertDialogCallback, IServiceSe
                 if (offlineQuestion)
                 {
                     ServicesManager.instance.evviviaMobileVoucher.isOffline = true;
-                    ServicesManager.SQLStatementTypeEnum paramThree;
-                    ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out paramThree);
+                    ServicesManager.SQLStatementTypeEnum sqlStatementType;
+                    ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out sqlStatementType);
                     ServicesManager.instance.SaveLogin();
                     obuAssociationPanel.CheckOfflineMode();
                 }
