@@ -51,12 +51,12 @@ public class SendSignature : MonoBehaviour, IServiceSend, IEventListener, IUILin
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
 			// Only status 0 opens the PDF report, and only for the signature-report operation;
 			// status 7 moves on without a report.
-			if (evviviaEMobile.TransactionStatus == 0) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 				if (UIUtil.GetMainPanelSwitch ().GetOperation () == BitMask.OperationEnum.SignatureReport) {
 					this.ShowPdfReport(evviviaEMobile);
 				}
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
-			} else if (evviviaEMobile.TransactionStatus == 7) {
+			} else if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
@@ -74,15 +74,15 @@ public class SendSignature : MonoBehaviour, IServiceSend, IEventListener, IUILin
 	/// Only the dealer signature is required; the client may be marked unavailable or unwilling.
 	/// </summary>
 	public bool IsValid() {
-		string fieldValue = string.Empty;
+		string errorMessage = string.Empty;
 
 		if (!signatureDealer.existsLine ()) {
-			fieldValue = LanguageLoader.instance.GetWordByPageField ("pageSignature", "signature_dealer_mandatory");
+			errorMessage = LanguageLoader.instance.GetWordByPageField ("pageSignature", "signature_dealer_mandatory");
 		}
 		
-		if (!fieldValue.Equals (string.Empty)) {
+		if (!errorMessage.Equals (string.Empty)) {
 			topBar.ProceedButton.interactable = true;
-			alertDialog.message.text = fieldValue;
+			alertDialog.message.text = errorMessage;
 			alertDialog.ShowAlert ();
 		} else {
 			return true;
