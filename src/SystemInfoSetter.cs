@@ -20,8 +20,8 @@ public class SystemInfoSetter : MonoBehaviour {
 		firmwareVersion.text = firmware.Length > MAX_CHAR ? firmware.Substring(0, MAX_CHAR) + "..." : firmware;
 
 		//Applicaion version
-		bool b = ServicesManager.instance.serverURL == ServicesManager.BaseURL.DevURL || ServicesManager.instance.serverURL == ServicesManager.BaseURL.TestURL;
-		string devStr = b ? " ("+ "Development version" +")" : string.Empty;
+		bool isDevServer = ServicesManager.instance.serverURL == ServicesManager.BaseURL.DevURL || ServicesManager.instance.serverURL == ServicesManager.BaseURL.TestURL;
+		string devStr = isDevServer ? " ("+ "Development version" +")" : string.Empty;
 		if (!devStr.Equals(string.Empty)) {
 			applicationVersion.color = Color.red;
 		}
