@@ -145,12 +145,12 @@ public class TakePhoto : MonoBehaviour {
 		ImageBase64 = Convert.ToBase64String(texture2d.EncodeToJPG(jpgQualityIOS));
 		PostMessagePhotoArrived();
 		
-		int width1 = (int)width;
-		int height1 = (int)height;
+		int thumbWidth = (int)width;
+		int thumbHeight = (int)height;
 		
 		//Se si scala l'immagine a questo punto bisogna andare a scalare anche la firma (UILineRenderer) !
-		TextureScale.Bilinear(texture2d, width1, height1);
-		CreateThumbImage(texture2d, width1, height1);
+		TextureScale.Bilinear(texture2d, thumbWidth, thumbHeight);
+		CreateThumbImage(texture2d, thumbWidth, thumbHeight);
 	}
 	//--End IOS--
 
