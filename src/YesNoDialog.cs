@@ -76,14 +76,14 @@ public class YesNoDialog : MonoBehaviour
 
     public void DoSendNotification(YesNoDialogButtonEnum yesNoButton)
     {
-        foreach (GameObject gameObject in targetGameObjects)
+        foreach (GameObject listener in targetGameObjects)
         {
             // Only the first listener equal to the sender is notified, so a sender must also be
             // added with AddListener.
-            if (gameObject.Equals(sender))
+            if (listener.Equals(sender))
             {
                 // Each receiver needs a YesNoDialogPress method taking the enum.
-                gameObject.SendMessage("YesNoDialogPress", yesNoButton);
+                listener.SendMessage("YesNoDialogPress", yesNoButton);
                 break;
             }
         }
