@@ -164,11 +164,11 @@ public class LoginScene : MonoBehaviour, IEventListener
                 loading.ShowIndicator(false);
                 OCTOEMobile evviviaMobile = (OCTOEMobile)obj;
 
-                if (evviviaMobile.TransactionStatus == 0)
+                if (evviviaMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK)
                 {
                     if (!rememberMe.isOn)
                     {
-                        PlayerPrefs.DeleteKey("playerpref.response.xml.login");
+                        PlayerPrefs.DeleteKey(ServicesManager.RESPONSE_XML_LOGIN_KEY);
                     }
 
                     SceneParam mainScene = new SceneParam(this.mainScene);

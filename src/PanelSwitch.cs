@@ -127,7 +127,7 @@ public class PanelSwitch : MonoBehaviour, AlertDialogCallback, IEventListener, I
 
 			// A transaction status of 0 is treated as success; anything else shows the status
 			// description.
-			if (evviviaEmobile.TransactionStatus == 0) {
+			if (evviviaEmobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
 
 				ServicesManager.instance.evviviaCifFailureCauses = evviviaEmobile.EVVIVIABody.EVVIVIAFailureCauses;
 				cifSceneScript.SelectRightCauses(evviviaEmobile.EVVIVIABody.EVVIVIAFailureCauses);

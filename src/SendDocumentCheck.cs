@@ -41,7 +41,7 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
         if (serviceEventType == ServicesManager.ServiceEventType.Document)
         {
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
-            if (EvviviaResult.TransactionStatus == 0 || EvviviaResult.TransactionStatus == 7)
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING)
             {
                 UIUtil.GetMainPanelSwitch().GotoNextPanel();
             }
@@ -55,7 +55,7 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
             ServicesManager.instance.RemoveEventListener(this);
             ServicesManager.instance.AddEventListener(ServicesManager.ServiceEventType.Document, this);
-            if (EvviviaResult.TransactionStatus == 0) {
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK) {
                 UIUtil.GetMainPanelSwitch().GotoSearchVoucherPanel();
             }
             else {

@@ -29,7 +29,7 @@ public class SendOBUDiagnostic : MonoBehaviour, IServiceSend, IEventListener, IY
         {
             OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
             // Status 7 is treated as success here too, as in the other send steps.
-            if (EvviviaResult.TransactionStatus == 0 || EvviviaResult.TransactionStatus == 7)
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING)
             {
                 UIUtil.GetMainPanelSwitch().GotoNextPanel();
             }

@@ -72,7 +72,7 @@ public class SendOBUPosition : MonoBehaviour, IAnimatorEventListener, IServiceSe
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
 			// Status 0 and 7 both count as success here and move on to the next panel; any other
 			// status shows the server's description and keeps the user on this panel.
-			if (evviviaEMobile.TransactionStatus == 0 || evviviaEMobile.TransactionStatus == 7) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
@@ -283,7 +283,7 @@ public class SendOBUPosition : MonoBehaviour, IAnimatorEventListener, IServiceSe
     /// </summary>
     public void AnimatorChangeCallback (int index)
 	{
-		if (3 == index) {
+		if (OBUPositionPanel.OBU_POSITION_PANEL_ANIMATOR_INDEX == index) {
 			this.ResetOBUInstallation ();
 		}
 	}

@@ -32,7 +32,7 @@ public class SendSurvery : MonoBehaviour, IServiceSend,IEventListener , IYesNoDi
 		if (serviceEventType == ServicesManager.ServiceEventType.Survery) {
 			OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
 
-			if (evviviaEMobile.TransactionStatus == 0 || evviviaEMobile.TransactionStatus == 7) {
+			if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING) {
 				UIUtil.GetMainPanelSwitch ().GotoNextPanel ();
 			} else {
 				alertDialog.message.text = evviviaEMobile.StatusDescription;
