@@ -94,16 +94,14 @@ public class ServicesUtils {
 		DateTime t0 = new DateTime(1970, 1, 1);
 		DateTime t1 = DateTime.UtcNow;
 
-		long timeIntervalSince1970 = (long)((t1 - t0)).TotalMilliseconds;
-		return timeIntervalSince1970;
+		return (long)((t1 - t0)).TotalMilliseconds;
 	}
 
 	public long TimeIntervalSince1970Sec() {
 		DateTime t0 = new DateTime(1970, 1, 1);
 		DateTime t1 = DateTime.UtcNow;
 
-		long timeIntervalSince1970 = (long)((t1 - t0)).TotalSeconds;
-		return timeIntervalSince1970;
+		return (long)((t1 - t0)).TotalSeconds;
 	}
 	
 	//-------------------- TIME END -----------------

@@ -52,7 +52,7 @@ public class Signature : MonoBehaviour
             {
                 pointsList.Add(mousePos);
                 line.SetVertexCount(pointsList.Count);
-                line.SetPosition(pointsList.Count - 1, (Vector3)pointsList[pointsList.Count - 1]);
+                line.SetPosition(pointsList.Count - 1, pointsList[pointsList.Count - 1]);
             }
 
         }
