@@ -12,9 +12,9 @@ public class Scene1Script : MonoBehaviour {
 			sharedSceneManager = GameObject.Find("SceneManager").GetComponent<SceneManager>();
 			
 			SceneParam sp = sharedSceneManager.getCurrentSceneParam();
-			var t = sp.ParamDictionary["param1"] as string;
+			var param1 = sp.ParamDictionary["param1"] as string;
 			
-			Debug.Log("--->"+t);
+			Debug.Log("--->"+param1);
 		}
 		
 	}

@@ -18,8 +18,8 @@ public class SceneHelp : MonoBehaviour
 		// Lower-cased code of the current language.
 		string language = LanguageLoader.instance.GetPrefLanguage().ToLower();
 
-		string bundleURL = string.Format("http://pre.vehicle-portal.example/faq/{0}/faq_vehicle_check.html", language);
-		sceneParam.ParamDictionary.Add("url", bundleURL);
+		string helpURL = string.Format("http://pre.vehicle-portal.example/faq/{0}/faq_vehicle_check.html", language);
+		sceneParam.ParamDictionary.Add("url", helpURL);
 
 		SceneManager.instance.LoadScene(sceneParam);
 	}

@@ -138,8 +138,8 @@ public class SendDocumentCheck : MonoBehaviour, IServiceSend, IEventListener, IY
         {
             case YesNoDialog.YesNoDialogButtonEnum.YES:
                 ServicesManager.instance.evviviaMobileVoucher.isOffline = true;
-                ServicesManager.SQLStatementTypeEnum paramThree;
-                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out paramThree);
+                ServicesManager.SQLStatementTypeEnum sqlStatementType;
+                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out sqlStatementType);
                 ServicesManager.instance.SaveLogin();
                 return;
 

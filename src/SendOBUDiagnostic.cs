@@ -77,8 +77,8 @@ public class SendOBUDiagnostic : MonoBehaviour, IServiceSend, IEventListener, IY
         {
             case YesNoDialog.YesNoDialogButtonEnum.YES:
                 ServicesManager.instance.evviviaMobileVoucher.isOffline = true;
-                ServicesManager.SQLStatementTypeEnum paramThree;
-                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out paramThree);
+                ServicesManager.SQLStatementTypeEnum sqlStatementType;
+                ServicesManager.instance.SaveVoucher(EVVIVIAVoucher.ToEvviviaVoucherDTO(ServicesManager.instance.evviviaMobileVoucher), out sqlStatementType);
                 ServicesManager.instance.SaveLogin();
                 // After switching to offline, the panel is asked to refresh its offline state
                 // instead of moving on.

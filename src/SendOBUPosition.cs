@@ -89,14 +89,14 @@ public class SendOBUPosition : MonoBehaviour, IAnimatorEventListener, IServiceSe
     /// Returns an empty string for a part whose game object is inactive, so hidden parts are sent
     /// as blank instead of as stale coordinates.
     /// </summary>
-    private string GetItemCoordinate(OBU_Items item, bool xy)
+    private string GetItemCoordinate(OBU_Items item, bool isX)
     {        
         string value = string.Empty;
         if (!item.gameObject.activeSelf)
         {
             return string.Empty;
         }
-        if (xy)
+        if (isX)
         {
             // Math.Round uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4.
             value = Math.Round(item.x).ToString();
@@ -119,28 +119,28 @@ public class SendOBUPosition : MonoBehaviour, IAnimatorEventListener, IServiceSe
 		bool BBVisble =	obuPositionPanel.CheckOBUItemValid(evviviaMobileVoucher.Bb.Value);
 		bool GpsVisble = obuPositionPanel.CheckOBUItemValid(evviviaMobileVoucher.Gps.Value);
 		bool GsmVisble = obuPositionPanel.CheckOBUItemValid(evviviaMobileVoucher.Gsm.Value);
-		string fieldValue = string.Empty;
+		string invalidMessages = string.Empty;
 
 		if(BBVisble && !isTerminalValid) {
-			fieldValue += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_box_invalid") + "\n";
+			invalidMessages += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_box_invalid") + "\n";
 		}
 
 
         
         if (accVisble && !isAccelerometerValid) {
-			fieldValue += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_acc_invalid") + "\n";
+			invalidMessages += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_acc_invalid") + "\n";
 		}
 
 		if (GsmVisble && !isGSMValid) {
-			fieldValue += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_antenna_invalid") + "\n";
+			invalidMessages += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_antenna_invalid") + "\n";
 		}
 
 		if (GpsVisble && !isGPSValid) {
-			fieldValue += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_gps_invalid") + "\n";
+			invalidMessages += LanguageLoader.instance.GetWordByPageField ("pageOBUPosition", "mess_pos_gps_invalid") + "\n";
 		}
 
-		if (!string.IsNullOrEmpty (fieldValue)) {
-			alertDialog.message.text = fieldValue;
+		if (!string.IsNullOrEmpty (invalidMessages)) {
+			alertDialog.message.text = invalidMessages;
 			alertDialog.ShowAlert ();
 			// Re-enables Proceed so the user can try again after fixing the positions.
 			topBar.ProceedButton.interactable = true;

@@ -66,8 +66,8 @@ public class ServicesUtils {
 	public string Signature(string token, string payload) {
 
 		ASCIIEncoding encoding = new ASCIIEncoding();
-		byte[] key2 = encoding.GetBytes(token); 
-		HMACSHA1 hmacsha1 = new HMACSHA1(key2); 
+		byte[] keyBytes = encoding.GetBytes(token); 
+		HMACSHA1 hmacsha1 = new HMACSHA1(keyBytes); 
 
 		byte[] messageBytes = encoding.GetBytes(payload); 
 		byte[] hashmessage = hmacsha1.ComputeHash(messageBytes);
@@ -107,9 +107,9 @@ public class ServicesUtils {
 	//-------------------- TIME END -----------------
 
 	public bool HasCounterpart(string doc) {
-		string instance = "counterpart";
+		string counterpart = "counterpart";
 		doc = doc.ToLower();
-		return doc.Contains(instance);
+		return doc.Contains(counterpart);
 	}
 
 
@@ -131,36 +131,36 @@ public class ServicesUtils {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
 		TypeAutoChangeArr = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges[0].EVVIVIATypeAutoChange;
-		foreach (EVVIVIATypeAutoChanges documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges) {
-			string lang = documents.Locale.ToUpper();			
+		foreach (EVVIVIATypeAutoChanges autoChanges in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIATypeAutoChanges) {
+			string lang = autoChanges.Locale.ToUpper();			
 			if (lang.Equals("GB"))
 				lang = "EN";
 			if (lang.Equals(PrefLanguage))	
-				TypeAutoChangeArr = documents.EVVIVIATypeAutoChange;		
+				TypeAutoChangeArr = autoChanges.EVVIVIATypeAutoChange;		
 		}		
 	}
 	public void GetEVVIVIAAutoDamages(out EVVIVIADamage[] VehicleDamage) {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
 		VehicleDamage = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages[0].EVVIVIADamage;
-		foreach (EVVIVIADamages documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages) {
-			string lang = documents.Locale.ToUpper();			
+		foreach (EVVIVIADamages damages in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamages) {
+			string lang = damages.Locale.ToUpper();			
 			if (lang.Equals("GB"))
 				lang = "EN";			
 			if (lang.Equals(PrefLanguage))	
-				VehicleDamage = documents.EVVIVIADamage;	
+				VehicleDamage = damages.EVVIVIADamage;	
 		}
 	}
 	public void GetEVVIVIADamageSevereties(out EVVIVIADamageSeverities EVVIVIADamageSeverities) {	
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;
 		EVVIVIADamageSeverities = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamageSeverities[0];
-		foreach (EVVIVIADamageSeverities documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamageSeverities) {
-			string lang = documents.Locale.ToUpper();			
+		foreach (EVVIVIADamageSeverities severities in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIADamageSeverities) {
+			string lang = severities.Locale.ToUpper();			
 			if (lang.Equals("GB"))
 				lang = "EN";			
 			if (lang.Equals(PrefLanguage))	
-				EVVIVIADamageSeverities = documents;	
+				EVVIVIADamageSeverities = severities;	
 		}
 	}
 	public string DamageStringToInteger(string damageString) {
@@ -177,12 +177,12 @@ public class ServicesUtils {
 		string PrefLanguage = LanguageLoader.instance.GetPrefLanguage();		
 		OCTOEMobile mLogin = serviceManager.evviviaMobileLogin;		
 		surveries = mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery[0].EVVIVIAQuestion;
-		foreach (EVVIVIASurvery documents in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery) {
-			string lang = documents.Locale.ToUpper();			
+		foreach (EVVIVIASurvery survery in mLogin.EVVIVIABody.EVVIVIAUser.EVVIVIASurvery) {
+			string lang = survery.Locale.ToUpper();			
 			if (lang.Equals("GB"))
 				lang = "EN";			
 			if (lang.Equals(PrefLanguage))	
-				surveries = documents.EVVIVIAQuestion;	
+				surveries = survery.EVVIVIAQuestion;	
 		}		
 	}
 }
