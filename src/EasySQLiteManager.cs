@@ -649,8 +649,8 @@ public class EasySQLiteManager : MonoBehaviour
 
 	public void ShowColumn<T>() where T : new()
 	{
-		string text = "PRAGMA table_info(" + this.GetTableName<T>() + ")";
-		List<EasySQLiteManager.Info> list = this.Select<EasySQLiteManager.Info>(text);
+		string sql = "PRAGMA table_info(" + this.GetTableName<T>() + ")";
+		List<EasySQLiteManager.Info> list = this.Select<EasySQLiteManager.Info>(sql);
 		foreach (EasySQLiteManager.Info column in list)
 		{
 			UnityEngine.Debug.Log(string.Concat(new string[]
@@ -677,7 +677,7 @@ public class EasySQLiteManager : MonoBehaviour
 	{
 		this.Open();
 		FieldInfo[] fields = model.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		string text = "Select * From " + this.GetTableName<object>(model);
+		string query = "Select * From " + this.GetTableName<object>(model);
 		for (int i = 0; i < fields.Length; i++)
 		{
 			Attribute customAttribute = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(EasySQLiteManager.PrimaryKey));
@@ -686,9 +686,9 @@ public class EasySQLiteManager : MonoBehaviour
 				TypeCode typeCode = Type.GetTypeCode(fields[i].FieldType);
 				if (typeCode != TypeCode.String)
 				{
-					text = string.Concat(new object[]
+					query = string.Concat(new object[]
 					{
-						text,
+						query,
 						" where ",
 						fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1),
 						" = ",
@@ -698,9 +698,9 @@ public class EasySQLiteManager : MonoBehaviour
 				}
 				else
 				{
-					text = string.Concat(new object[]
+					query = string.Concat(new object[]
 					{
-						text,
+						query,
 						" where ",
 						fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1),
 						" = '",
@@ -710,7 +710,7 @@ public class EasySQLiteManager : MonoBehaviour
 				}
 			}
 		}
-		IntPtr stmHandle = this.Prepare(text);
+		IntPtr stmHandle = this.Prepare(query);
 		bool result = EasySQLiteManager.sqlite3_step(stmHandle) == EasySQLiteManager.SQLITE_ROW;
 		this.Finalize(stmHandle);
 		this.Close();
@@ -787,10 +787,10 @@ public class EasySQLiteManager : MonoBehaviour
 			Dictionary<string, FieldInfo> dictionary = new Dictionary<string, FieldInfo>(StringComparer.InvariantCultureIgnoreCase);
 			for (int i = 0; i < fields.Length; i++)
 			{
-				string text = fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1);
-				text = text.ToLower();
+				string propertyName = fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1);
+				propertyName = propertyName.ToLower();
 				// Two properties whose names differ only in case make Add throw.
-				dictionary.Add(text, fields[i]);
+				dictionary.Add(propertyName, fields[i]);
 			}
 			string[] columnNames = new string[columnCount];
 			for (int j = 0; j < columnCount; j++)
@@ -975,7 +975,7 @@ public class EasySQLiteManager : MonoBehaviour
 			// sqlite3_open creates a new empty file if the path is missing. The file check just
 			// above runs Init first, so the bundled copy is used instead; if that copy failed, the
 			// database is not opened.
-			if (!this.HasDatabaseFile() || EasySQLiteManager.sqlite3_open(this.dataBasePath, out this.connection) != 0)
+			if (!this.HasDatabaseFile() || EasySQLiteManager.sqlite3_open(this.dataBasePath, out this.connection) != EasySQLiteManager.SQLITE_OK)
 			{
 				UnityEngine.Debug.LogError("Could not open database file:" + this.dataBasePath);
 			}
@@ -1058,18 +1058,18 @@ public class EasySQLiteManager : MonoBehaviour
 	public static string GetPersistentExternal()
 	{
 		string canonicalPath;
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				// Calling getExternalFilesDir(null) asks for the app's root external directory.
 				// When no storage is mounted, Android returns null, and so does this method.
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getExternalFilesDir", new object[]
+				using (AndroidJavaObject directory = activity.Call<AndroidJavaObject>("getExternalFilesDir", new object[]
 				{
 					null
 				}))
 				{
-					canonicalPath = (androidJavaObject2 != null) ? androidJavaObject2.Call<string>("getCanonicalPath", new object[0]) : null;
+					canonicalPath = (directory != null) ? directory.Call<string>("getCanonicalPath", new object[0]) : null;
 				}
 			}
 		}
@@ -1079,13 +1079,13 @@ public class EasySQLiteManager : MonoBehaviour
 	public static string GetPersistentInternal()
 	{
 		string canonicalPath;
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getFilesDir", new object[0]))
+				using (AndroidJavaObject directory = activity.Call<AndroidJavaObject>("getFilesDir", new object[0]))
 				{
-					canonicalPath = androidJavaObject2.Call<string>("getCanonicalPath", new object[0]);
+					canonicalPath = directory.Call<string>("getCanonicalPath", new object[0]);
 				}
 			}
 		}
@@ -1095,13 +1095,13 @@ public class EasySQLiteManager : MonoBehaviour
 	public static string GetCacheInternal()
 	{
 		string canonicalPath;
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getCacheDir", new object[0]))
+				using (AndroidJavaObject directory = activity.Call<AndroidJavaObject>("getCacheDir", new object[0]))
 				{
-					canonicalPath = androidJavaObject2.Call<string>("getCanonicalPath", new object[0]);
+					canonicalPath = directory.Call<string>("getCanonicalPath", new object[0]);
 				}
 			}
 		}
@@ -1111,13 +1111,13 @@ public class EasySQLiteManager : MonoBehaviour
 	public static string GetCacheExternal()
 	{
 		string canonicalPath;
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getExternalCacheDir", new object[0]))
+				using (AndroidJavaObject directory = activity.Call<AndroidJavaObject>("getExternalCacheDir", new object[0]))
 				{
-					canonicalPath = androidJavaObject2.Call<string>("getCanonicalPath", new object[0]);
+					canonicalPath = directory.Call<string>("getCanonicalPath", new object[0]);
 				}
 			}
 		}

@@ -30,15 +30,15 @@ public class SendChangeVehicle : MonoBehaviour, IServiceSend, IEventListener, IY
         topBar.ProceedButton.interactable = true;
         if (serviceEventType == ServicesManager.ServiceEventType.ChangeVehicleData)
         {
-            OCTOEMobile evviviaEMobile = (OCTOEMobile)obj;
+            OCTOEMobile EvviviaResult = (OCTOEMobile)obj;
             // Status 0 and 7 both move to the next panel. Any other status shows its description.
-            if (evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || evviviaEMobile.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING)
+            if (EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK || EvviviaResult.TransactionStatus == ServicesManager.TransactionStatusTypes.RESULT_OK_WITH_WARNING)
             {
                 UIUtil.GetMainPanelSwitch().GotoNextPanel();
             }
             else
             {
-                alertDialog.message.text = evviviaEMobile.StatusDescription;
+                alertDialog.message.text = EvviviaResult.StatusDescription;
                 alertDialog.ShowAlert();
             }
         }
